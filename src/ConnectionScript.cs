@@ -188,7 +188,7 @@ public class ConnectionScript : MonoBehaviour
         }
     }
 
-    public IEnumerator ReconnectToAllServices(System.Func<bool> MethodToCallAfter, bool reconnectAfterAds = false)
+    public IEnumerator ReconnectToAllServices(System.Func<bool> MethodToCallAfter = null, bool reconnectAfterAds = false)
     {
         errorType = ErrorType.None;
         checkedForPhoton = false;

@@ -1,0 +1,85 @@
+// Stand-in for Unity's navigation (NavMeshAgent and NavMesh in UnityEngine, as this Unity version
+// has them), reduced to what the match needs: an agent moves straight to its destination at its
+// speed and stops at stoppingDistance; a path is the straight line between two points.
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
+
+    public class NavMeshPath
+    {
+        public Vector3[] corners { get; internal set; } = new Vector3[0];
+        public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
+        public void ClearCorners() { corners = new Vector3[0]; }
+    }
+
+    public static class NavMesh
+    {
+        public const int AllAreas = -1;
+
+        public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
+        {
+            path.corners = new[] { sourcePosition, targetPosition };
+            path.status = NavMeshPathStatus.PathComplete;
+            return true;
+        }
+    }
+
+    public class NavMeshAgent : Behaviour
+    {
+        public float speed = 3.5f;
+        public float angularSpeed = 120f;
+        public float acceleration = 8f;
+        public float stoppingDistance;
+        public bool updatePosition = true;
+        public bool updateRotation = true;
+        public bool autoBraking = true;
+        public bool isStopped;
+
+        Vector3? target;
+        Vector3 simulated;
+        bool simulatedSet;
+
+        public Vector3 velocity { get; set; }
+        public Vector3 destination { get { return target ?? transform.position; } set { SetDestination(value); } }
+        public bool hasPath { get { return target.HasValue; } }
+        public bool pathPending { get { return false; } }
+        public bool isOnNavMesh { get { return true; } }
+        public Vector3 nextPosition { get { return simulatedSet ? simulated : transform.position; } set { simulated = value; simulatedSet = true; } }
+
+        public float remainingDistance
+        {
+            get { return target.HasValue ? Vector3.Distance(nextPosition, target.Value) : 0f; }
+        }
+
+        public bool SetDestination(Vector3 d) { target = d; isStopped = false; return true; }
+        public void Stop() { isStopped = true; velocity = Vector3.zero; }
+        public void Resume() { isStopped = false; }
+        public void ResetPath() { target = null; velocity = Vector3.zero; }
+        public bool Warp(Vector3 p) { transform.position = p; simulated = p; return true; }
+
+        internal void Move(float dt)
+        {
+            if (!updatePosition && !simulatedSet) { simulated = transform.position; simulatedSet = true; }
+            if (updatePosition) simulatedSet = false;
+            if (!target.HasValue || isStopped) { velocity = Vector3.zero; return; }
+            Vector3 from = nextPosition, to = target.Value;
+            to.z = from.z;
+            Vector3 d = to - from;
+            if (d.magnitude <= stoppingDistance) { velocity = Vector3.zero; return; }
+            float step = speed * dt;
+            Vector3 next = Vector3.MoveTowards(from, to, Mathf.Min(step, d.magnitude - stoppingDistance));
+            velocity = d.normalized * speed;
+            if (updatePosition) transform.position = next; else simulated = next;
+            if (updateRotation) transform.rotation = Quaternion.LookRotation(d.normalized);
+        }
+
+        internal static void StepAll(float dt)
+        {
+            foreach (var go in Engine.LiveObjects().Where(g => g.activeInHierarchy))
+                foreach (var a in go.GetComponents<NavMeshAgent>())
+                    if (a.enabled) a.Move(dt);
+        }
+    }
+}
