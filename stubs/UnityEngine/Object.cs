@@ -125,9 +125,10 @@ namespace UnityEngine
         {
             this.name = name;
             isAsset = Engine.BuildingAsset;
-            trans = Engine.AddComponentNoMessages(this, typeof(Transform)) as Transform;
+            bool rect = components.Contains(typeof(RectTransform));
+            trans = Engine.AddComponentNoMessages(this, rect ? typeof(RectTransform) : typeof(Transform)) as Transform;
             Engine.Register(this);
-            foreach (var t in components) AddComponent(t);
+            foreach (var t in components) if (t != typeof(RectTransform)) AddComponent(t);
         }
 
         internal GameObject(string name, bool asRect)
