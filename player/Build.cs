@@ -65,7 +65,10 @@ public static class Build
                 if (!IsSerialized(f)) continue;
                 var value = f.GetValue(target);
                 if (value is UnityEngine.Object o && o) continue;
-                if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
+                if (value == null && f.FieldType == typeof(string)) f.SetValue(target, string.Empty);
+                else if (value == null && f.FieldType.IsArray) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (value == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(f.FieldType));
+                else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
                 {
                     f.SetValue(target, Placeholder(f.FieldType, f.Name, under, prefabRoot));
                 }
@@ -82,6 +85,14 @@ public static class Build
                 }
             }
         }
+    }
+
+    /// <summary>Fills every game script of the scene just built (or of a prefab).</summary>
+    public static void FillAll(GameObject prefabRoot = null)
+    {
+        foreach (var go in Scope(prefabRoot).ToList())
+            foreach (var mb in go.GetComponents<MonoBehaviour>())
+                if (mb.GetType().Assembly == typeof(UserData).Assembly) Fill(mb, mb.transform, prefabRoot);
     }
 
     static GameObject Find(string name, GameObject prefabRoot)

@@ -71,9 +71,14 @@ public static class Program
                 else if (c is InputField f) text = f.text;
                 else if (c is Toggle tg) text = tg.isOn ? "on" : "off";
                 else if (c is Slider sl) text = sl.value.ToString("0.##", CultureInfo.InvariantCulture);
-                else if (c is Button b) text = b.interactable ? "" : "(disabled)";
+                else if (c is Button b)
+                {
+                    var label = go.transform.childCount > 0 ? go.transform.GetChild(0).GetComponent<Text>() : null;
+                    text = (label != null && label.gameObject.activeInHierarchy ? label.text : "") + (b.interactable ? "" : " (disabled)");
+                }
                 if (text == null) continue;
-                if (c is Text && go.GetComponentInParent<InputField>() != null) continue;
+                var parent = go.transform.parent;
+                if (c is Text && parent != null && (parent.GetComponent<InputField>() != null || (parent.GetComponent<Button>() != null && parent.GetChild(0) == go.transform))) continue;
                 sb.AppendLine(PathOf(go.transform) + " | " + c.GetType().Name + " | " + text.Replace("\n", "\\n"));
             }
         }

@@ -69,7 +69,16 @@ namespace UnityEngine
         /// a method on the animator's object after a delay (scaled seconds).</summary>
         [SerializeField] internal List<AnimationEvent> events = new List<AnimationEvent>();
 
+        /// <summary>Objects an animation shows or hides: a bool parameter sets their active state.</summary>
+        [SerializeField] internal List<AnimationBinding> bindings = new List<AnimationBinding>();
+
         public float speed = 1f;
+
+        public void BindActive(string parameter, GameObject target)
+        {
+            bindings.Add(new AnimationBinding { parameter = parameter, target = target });
+            target.SetActive(GetBool(parameter));
+        }
 
         public void AddEvent(string parameter, bool value, string method, float delay)
         {
@@ -79,6 +88,8 @@ namespace UnityEngine
         public void SetBool(string name, bool value)
         {
             parameters[name] = value;
+            foreach (var b in bindings)
+                if (b.parameter == name && b.target != null) b.target.SetActive(value);
             foreach (var e in events)
                 if (e.parameter == name && e.value == value) AnimationEvents.Fire(this, e.method, e.delay);
         }
@@ -100,6 +111,13 @@ namespace UnityEngine
         public bool value;
         public string method;
         public float delay;
+    }
+
+    [Serializable]
+    public class AnimationBinding
+    {
+        public string parameter;
+        public GameObject target;
     }
 
     static class AnimationEvents

@@ -62,6 +62,7 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
         public int characterLimit;
+        public Text textComponent;
 
         [SerializeField] string m_Text = string.Empty;
 
@@ -73,6 +74,7 @@ namespace UnityEngine.UI
                 value = value ?? string.Empty;
                 if (m_Text == value) return;
                 m_Text = value;
+                if (textComponent != null) textComponent.text = value;
                 onValueChanged.Invoke(value);
             }
         }
