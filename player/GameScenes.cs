@@ -173,11 +173,13 @@ public static partial class GameScenes
         popup.loginErrorText = Build.Text("LoginErrorText", login, "WELCOME!\nPLEASE LOGIN TO KEEP YOUR GAME SAVE UP TO DATE!");
         popup.login = Build.Ui("Login", login);
         popup.loginUsername = menu.loginUsername = Input("LoginUsername", popup.login.transform);
+        menu.loginUsername.onValueChanged.AddPersistentListener(popup, "UpperCaseInputField", "LOGIN_USERNAME");
         menu.loginPassword = Input("LoginPassword", popup.login.transform);
         Button("LoginButton", popup.login.transform, menu, "LoginWithUsernameAndPasswordButtonPressed", null, "LOGIN");
         popup.loginFacebookButton = Button("FacebookLogin", login, menu, "LoginWithFacebookButtonPressed", null, "LOGIN WITH FACEBOOK").gameObject;
         var choose = Input("ChooseUserName", login);
         choose.gameObject.AddComponent<CheckSpell>().inputField = choose;
+        choose.onValueChanged.AddPersistentListener(popup, "UpperCaseInputField", "USERNAME");
         popup.chooseUserNameField = choose.gameObject;
         popup.userNameChoosen = choose.textComponent;
         popup.doneButton = Button("Done", login, menu, "DoneChooseUserNamePressed", null, "DONE").gameObject;
@@ -188,6 +190,7 @@ public static partial class GameScenes
         popup.registerErrorText = Build.Text("RegisterErrorText", register, "PLEASE COMPLETE ALL FIELDS\nAND USE AN VALID EMAIL ADDRESS\n(NECESSARY FOR ACTIVATION)");
         popup.registerUsername = menu.registerUsername = Input("RegisterUsername", register);
         menu.registerUsername.gameObject.AddComponent<CheckSpell>().inputField = menu.registerUsername;
+        menu.registerUsername.onValueChanged.AddPersistentListener(popup, "UpperCaseInputField", "REGISTER_USERNAME");
         menu.registerEmail = Input("RegisterEmail", register);
         menu.registerPassword = Input("RegisterPassword", register);
         menu.registerConfirmPassword = Input("RegisterConfirmPassword", register);

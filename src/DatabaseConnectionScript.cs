@@ -177,6 +177,17 @@ public class DatabaseConnectionScript : DBCon
         return Update("coins", coins.ToString(), WeaponField(gun), levels);
     }
 
+    public string UpdateTanksAndCoins(string tanks, int coins)
+    {
+        return Update("coins", coins.ToString(), "tanks", tanks);
+    }
+
+    // A coin pack bought in the store.
+    public string UpdateInApp(int coins, string product)
+    {
+        return Post(updateInApp, Credentials().Concat(new[] { "coins", coins.ToString(), "product", product }).ToArray())[0];
+    }
+
     static string AchievementField(AchEnum achievement)
     {
         switch (achievement)

@@ -88,19 +88,6 @@ public class AccountRulesTests
         Assert.Null(Badge(2001));
     }
 
-    class Listener : IChatClientListener
-    {
-        public void DebugReturn(DebugLevel level, string message) { }
-        public void OnDisconnected() { }
-        public void OnConnected() { }
-        public void OnChatStateChange(ChatState state) { }
-        public void OnGetMessages(string channelName, string[] senders, object[] messages) { }
-        public void OnPrivateMessage(string sender, object message, string channelName) { }
-        public void OnSubscribed(string[] channels, bool[] results) { }
-        public void OnUnsubscribed(string[] channels) { }
-        public void OnStatusUpdate(string user, int status, bool gotMessage, object message) { }
-    }
-
     [Fact]
     public void PrivateMessagesAndStatusUpdatesReachTheFriendLists()
     {
@@ -110,7 +97,7 @@ public class AccountRulesTests
         var invitations = FriendInvitationScript.instance;
         Assert.True(World.RunUntil(() => invitations.chatClient != null && invitations.chatClient.CanChat));
 
-        var other = new ChatClient(new Listener());
+        var other = new ChatClient(new ChatPeer());
         other.Connect("app", "0.1", new AuthenticationValues(friend));
         other.Service();
         void Say(string text) { other.SendPrivateMessage(name, text); World.Frames(2); }

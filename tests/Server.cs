@@ -86,3 +86,17 @@ public static class Game
 
     public static void NoErrors() { Assert.Empty(Engine.Errors); }
 }
+
+/// <summary>Another player's chat client in this process, which only sends.</summary>
+public class ChatPeer : ExitGames.Client.Photon.Chat.IChatClientListener
+{
+    public void DebugReturn(ExitGames.Client.Photon.DebugLevel level, string message) { }
+    public void OnDisconnected() { }
+    public void OnConnected() { }
+    public void OnChatStateChange(ExitGames.Client.Photon.Chat.ChatState state) { }
+    public void OnGetMessages(string channelName, string[] senders, object[] messages) { }
+    public void OnPrivateMessage(string sender, object message, string channelName) { }
+    public void OnSubscribed(string[] channels, bool[] results) { }
+    public void OnUnsubscribed(string[] channels) { }
+    public void OnStatusUpdate(string user, int status, bool gotMessage, object message) { }
+}

@@ -38,8 +38,9 @@ namespace UnityEngine.Events
             {
                 if (call.target == null) continue;
                 var args = call.argument != null ? new[] { call.argument } : eventArgs;
-                var m = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                    .FirstOrDefault(x => x.Name == call.methodName && x.GetParameters().Length == args.Length);
+                var methods = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(x => x.Name == call.methodName).ToList();
+                var m = methods.FirstOrDefault(x => x.GetParameters().Length == args.Length);
+                if (m == null) { m = methods.First(x => x.GetParameters().Length == 0); args = new object[0]; }
                 Guard(() => m.Invoke(call.target, args.Length == 0 ? null : args));
             }
         }
