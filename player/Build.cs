@@ -50,9 +50,13 @@ public static class Build
         return Engine.LiveObjects().Where(g => g.sceneName == Engine.ActiveScene);
     }
 
+    /// <summary>Fields an inspector shows. References to game scripts are left to the builders:
+    /// the scripts read null there as "none" (a shot's _AI, say).</summary>
     static bool IsSerialized(FieldInfo f)
     {
-        return !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null);
+        if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || f.GetCustomAttribute<HideInInspector>() != null) return false;
+        if (typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(UserData).Assembly) return false;
+        return f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
     }
 
     /// <summary>Fills every empty serialized field of a game script with a placeholder under 'under'.</summary>

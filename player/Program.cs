@@ -71,6 +71,7 @@ public static class Program
                 else if (c is InputField f) text = f.text;
                 else if (c is Toggle tg) text = tg.isOn ? "on" : "off";
                 else if (c is Slider sl) text = sl.value.ToString("0.##", CultureInfo.InvariantCulture);
+                else if (c is Image img && img.fillAmount < 1) text = img.fillAmount.ToString("0.##", CultureInfo.InvariantCulture);
                 else if (c is Button b)
                 {
                     var label = go.transform.childCount > 0 ? go.transform.GetChild(0).GetComponent<Text>() : null;
@@ -81,6 +82,12 @@ public static class Program
                 if (c is Text && parent != null && (parent.GetComponent<InputField>() != null || (parent.GetComponent<Button>() != null && parent.GetChild(0) == go.transform))) continue;
                 sb.AppendLine(PathOf(go.transform) + " | " + c.GetType().Name + " | " + text.Replace("\n", "\\n"));
             }
+        }
+        // Tagged sprites (tanks, walls, crates, shots) with their place in the world.
+        foreach (var go in Engine.LiveObjects().Where(g => g.activeInHierarchy && g.tag != "Untagged" && g.tag != "MainCamera" && g.GetComponent<SpriteRenderer>() != null))
+        {
+            var p = go.transform.position;
+            sb.AppendLine(PathOf(go.transform) + " | " + go.tag + " | " + string.Format(CultureInfo.InvariantCulture, "{0:0.0},{1:0.0} {2:0}°", p.x, p.y, go.transform.eulerAngles.z));
         }
         return sb.ToString();
     }

@@ -66,7 +66,8 @@ namespace UnityEngine
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         /// <summary>Animation events the owning prefab gives: a bool parameter set to a value fires
-        /// a method on the animator's object after a delay (scaled seconds).</summary>
+        /// a method on the animator's object after a delay (scaled seconds); an event without a
+        /// parameter fires when the default state starts.</summary>
         [SerializeField] internal List<AnimationEvent> events = new List<AnimationEvent>();
 
         /// <summary>Objects an animation shows or hides: a bool parameter sets their active state.</summary>
@@ -83,6 +84,17 @@ namespace UnityEngine
         public void AddEvent(string parameter, bool value, string method, float delay)
         {
             events.Add(new AnimationEvent { parameter = parameter, value = value, method = method, delay = delay });
+        }
+
+        bool entered;
+
+        /// <summary>The default state starts: events without a parameter fire.</summary>
+        internal void Enter()
+        {
+            if (entered) return;
+            entered = true;
+            foreach (var e in events)
+                if (string.IsNullOrEmpty(e.parameter)) AnimationEvents.Fire(this, e.method, e.delay);
         }
 
         public void SetBool(string name, bool value)
@@ -124,15 +136,7 @@ namespace UnityEngine
     {
         public static void Fire(Animator animator, string method, float delay)
         {
-            var host = animator.gameObject.GetComponent<MonoBehaviour>();
-            if (host == null) return;
-            host.StartCoroutine(Later(animator, method, delay));
-        }
-
-        static IEnumerator Later(Animator animator, string method, float delay)
-        {
-            yield return new WaitForSeconds(delay);
-            if (animator != null) animator.gameObject.SendMessage(method);
+            Engine.After(delay, () => { if (animator != null) animator.gameObject.SendMessage(method); });
         }
     }
 

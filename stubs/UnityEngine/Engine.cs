@@ -32,6 +32,10 @@ namespace UnityEngine
         public static readonly List<string> Errors = new List<string>();
 
         static List<Action> later = new List<Action>();
+        static readonly List<KeyValuePair<float, Action>> timed = new List<KeyValuePair<float, Action>>();
+
+        /// <summary>Runs an action once the given scaled seconds have passed (animation events).</summary>
+        internal static void After(float delay, Action action) { timed.Add(new KeyValuePair<float, Action>(Time.time + delay, action)); }
 
         /// <summary>Runs an action on the next frame, after Update: how the service stand-ins
         /// deliver their callbacks, never inside the call that asked for them.</summary>
@@ -52,7 +56,7 @@ namespace UnityEngine
             foreach (var go in objects.ToList()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear();
             prefabBuilders.Clear(); prefabs.Clear(); scenes.Clear(); pendingLoads.Clear();
-            Errors.Clear(); later.Clear(); Physics2D.Reset(); OnReset?.Invoke(); QuitRequested = false;
+            Errors.Clear(); later.Clear(); timed.Clear(); Physics2D.Reset(); OnReset?.Invoke(); QuitRequested = false;
             ActiveScene = string.Empty; ActiveSceneIndex = 0;
             Time.Reset(); Input.Reset(); Application.targetFrameRate = -1;
             lastFrameReal = clock.Elapsed.TotalSeconds;
@@ -68,10 +72,10 @@ namespace UnityEngine
             building?.Add(go);
         }
 
-        internal static void LogException(Exception e)
+        internal static void LogException(Exception e, string where = null)
         {
             while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-            string text = e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace;
+            string text = (where != null ? "[" + where + "] " : "") + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace;
             Errors.Add(text);
             Console.Error.WriteLine(text);
         }
@@ -108,6 +112,7 @@ namespace UnityEngine
         {
             if (go.destroyed || !go.activeInHierarchy) return;
             foreach (var c in go.components.ToArray()) if (c is MonoBehaviour mb && !mb.destroyed) Wake(mb);
+            foreach (var a in go.GetComponents<Animator>()) a.Enter();
             foreach (var child in go.transform.Children.ToArray()) WakeTree(child.gameObject);
         }
 
@@ -151,7 +156,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                LogException(e);
+                LogException(e, mb.gameObject.name + "." + name);
                 return null;
             }
         }
@@ -505,6 +510,12 @@ namespace UnityEngine
                 catch (Exception e) { LogException(e); }
             }
             RunCoroutines(false);
+            foreach (var t in timed.Where(t => t.Key <= Time.time).ToList())
+            {
+                timed.Remove(t);
+                try { t.Value(); }
+                catch (Exception e) { LogException(e); }
+            }
             Pass("LateUpdate", mb => mb.started);
             Pass("OnGUI", mb => mb.started);
             RunCoroutines(true);

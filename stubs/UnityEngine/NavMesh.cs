@@ -1,6 +1,7 @@
 // Stand-in for Unity's navigation (NavMeshAgent and NavMesh in UnityEngine, as this Unity version
 // has them), reduced to what the match needs: an agent moves straight to its destination at its
-// speed and stops at stoppingDistance; a path is the straight line between two points.
+// speed over the ground (the world x-z plane, as on a navmesh), stops at stoppingDistance and faces
+// its direction; a path is the straight line between two points.
 using System.Linq;
 
 namespace UnityEngine
@@ -65,7 +66,7 @@ namespace UnityEngine
             if (updatePosition) simulatedSet = false;
             if (!target.HasValue || isStopped) { velocity = Vector3.zero; return; }
             Vector3 from = nextPosition, to = target.Value;
-            to.z = from.z;
+            to.y = from.y;
             Vector3 d = to - from;
             if (d.magnitude <= stoppingDistance) { velocity = Vector3.zero; return; }
             float step = speed * dt;

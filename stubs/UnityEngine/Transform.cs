@@ -98,7 +98,11 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return parentValue == null ? localRotation : parentValue.rotation * localRotation; }
-            set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
+            set
+            {
+                value = value.normalized;
+                localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
+            }
         }
 
         public Vector3 lossyScale
