@@ -1,6 +1,6 @@
 /*
  * Serves Pathfinding2D's path requests, one a frame. The area is a grid of square tiles; a tile is
- * walkable when no collider of the Wall layer covers its centre. Paths are found with A* (straight
+ * walkable when no collider of the Wall layer touches it. Paths are found with A* (straight
  * steps cost 10, diagonal 14, no corner cutting) and handed back as the tiles' centres from start
  * to end, or null when the end cannot be reached.
  */
@@ -50,7 +50,7 @@ public class Pathfinder2D : MonoBehaviour
             for (int y = 0; y < gridHeight; y++)
             {
                 Vector2 center = gridOrigin + new Vector2((x + 0.5f) * tileSize, (y + 0.5f) * tileSize);
-                bool walkable = Physics2D.OverlapPointAll(center, wallMask).Length == 0;
+                bool walkable = Physics2D.OverlapCircleAll(center, tileSize * 0.5f, wallMask).Length == 0;
                 grid[x, y] = new Node(x, y, 0, y * gridWidth + x, center.x, center.y, walkable);
             }
         }
