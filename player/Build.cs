@@ -54,7 +54,7 @@ public static class Build
     /// the scripts read null there as "none" (a shot's _AI, say).</summary>
     static bool IsSerialized(FieldInfo f)
     {
-        if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || f.GetCustomAttribute<HideInInspector>() != null) return false;
+        if (f.IsStatic || f.IsInitOnly || f.GetCustomAttribute<NonSerializedAttribute>() != null || f.GetCustomAttribute<HideInInspector>() != null) return false;
         if (typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(UserData).Assembly) return false;
         return f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
     }

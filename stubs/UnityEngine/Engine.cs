@@ -282,7 +282,7 @@ namespace UnityEngine
 
         static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized) return false;
+            if (f.IsStatic || f.IsInitOnly || f.GetCustomAttribute<NonSerializedAttribute>() != null) return false;
             if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) return false;
             return IsSerializableType(f.FieldType);
         }
@@ -294,7 +294,7 @@ namespace UnityEngine
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
             if (typeof(Delegate).IsAssignableFrom(t)) return false;
             if (t.IsValueType) return true;
-            return t.IsSerializable || t.GetCustomAttribute<SerializableAttribute>() != null || t.Namespace == "UnityEngine.Events" || (t.Namespace ?? "").StartsWith("UnityEngine.UI");
+            return t == typeof(object) || t.GetCustomAttribute<SerializableAttribute>() != null || t.Namespace == "UnityEngine.Events" || (t.Namespace ?? "").StartsWith("UnityEngine.UI");
         }
 
         static IEnumerable<FieldInfo> AllFields(Type type)
