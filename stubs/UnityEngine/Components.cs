@@ -94,7 +94,7 @@ namespace UnityEngine
             if (entered) return;
             entered = true;
             foreach (var e in events)
-                if (string.IsNullOrEmpty(e.parameter)) AnimationEvents.Fire(this, e.method, e.delay);
+                if (string.IsNullOrEmpty(e.parameter)) Fire(e);
         }
 
         public void SetBool(string name, bool value)
@@ -103,7 +103,13 @@ namespace UnityEngine
             foreach (var b in bindings)
                 if (b.parameter == name && b.target != null) b.target.SetActive(value);
             foreach (var e in events)
-                if (e.parameter == name && e.value == value) AnimationEvents.Fire(this, e.method, e.delay);
+                if (e.parameter == name && e.value == value) Fire(e);
+        }
+
+        // The event's method runs on this object after its delay, unless the object is gone by then.
+        void Fire(AnimationEvent e)
+        {
+            Engine.After(e.delay, () => { if (this != null) gameObject.SendMessage(e.method); });
         }
 
         public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
@@ -130,14 +136,6 @@ namespace UnityEngine
     {
         public string parameter;
         public GameObject target;
-    }
-
-    static class AnimationEvents
-    {
-        public static void Fire(Animator animator, string method, float delay)
-        {
-            Engine.After(delay, () => { if (animator != null) animator.gameObject.SendMessage(method); });
-        }
     }
 
     public class Renderer : Component

@@ -214,22 +214,20 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
-            if (original is GameObject go) return CloneGameObject(go, parent, position, rotation);
+            if (original is GameObject go) return CloneGameObject(go, parent, position, rotation, out _);
             if (original is Component comp)
             {
-                var copy = CloneGameObject(comp.gameObject, parent, position, rotation, comp);
-                return lastCloneMap[comp] as Component;
+                CloneGameObject(comp.gameObject, parent, position, rotation, out var map);
+                return (Component)map[comp];
             }
-            var shallow = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
-            return shallow;
+            return (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
         }
 
-        static Dictionary<object, object> lastCloneMap;
-
-        static GameObject CloneGameObject(GameObject original, Transform parent, Vector3? position, Quaternion? rotation, Component wanted = null)
+        /// <summary>The copy's root; map takes each original object and component to its copy.</summary>
+        static GameObject CloneGameObject(GameObject original, Transform parent, Vector3? position, Quaternion? rotation, out Dictionary<object, object> map)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<KeyValuePair<Component, Component>>();
             var outer = building;
             building = new List<GameObject>();
@@ -249,7 +247,6 @@ namespace UnityEngine
                 building = outer;
                 outer?.AddRange(created);
             }
-            lastCloneMap = map;
             if (building == null && !root.isAsset) WakeTree(root);
             return root;
         }
