@@ -185,7 +185,7 @@ public class DatabaseConnectionScript : DBCon
     // A coin pack bought in the store.
     public string UpdateInApp(int coins, string product)
     {
-        return Post(updateInApp, Credentials().Concat(new[] { "coins", coins.ToString(), "product", product }).ToArray())[0];
+        return PostAsPlayer(updateInApp, "coins", coins.ToString(), "product", product);
     }
 
     static string AchievementField(AchEnum achievement)
@@ -218,27 +218,29 @@ public class DatabaseConnectionScript : DBCon
         }
     }
 
-    // Every update names the player and proves it with the password or the Facebook id.
     string Update(params string[] fields)
     {
-        return Post(updateUserInformations, Credentials().Concat(fields).ToArray())[0];
+        return PostAsPlayer(updateUserInformations, fields);
     }
 
-    static string[] Credentials()
+    // A change to the player's own data names the player and proves it with the password or the
+    // Facebook id; the answer's first line is returned.
+    string PostAsPlayer(string url, params string[] fields)
     {
-        return new[] { "username", UserData.USERNAME, "password", UserData.PASSWORD == string.Empty ? string.Empty : StringCipher.Encrypt(UserData.PASSWORD), "facebookId", PlayerPrefs.GetString("FacebookID", string.Empty) };
+        string[] credentials = { "username", UserData.USERNAME, "password", UserData.PASSWORD == string.Empty ? string.Empty : StringCipher.Encrypt(UserData.PASSWORD), "facebookId", PlayerPrefs.GetString("FacebookID", string.Empty) };
+        return Post(url, credentials.Concat(fields).ToArray())[0];
     }
     #endregion
 
     #region Friends
     public string SendFriendRequestTo(string user)
     {
-        return Post(addFriend, Credentials().Concat(new[] { "friend", user }).ToArray())[0];
+        return PostAsPlayer(addFriend, "friend", user);
     }
 
     public string AcceptFriendRequestFrom(string user)
     {
-        return Post(acceptFriendRequest, Credentials().Concat(new[] { "friend", user }).ToArray())[0];
+        return PostAsPlayer(acceptFriendRequest, "friend", user);
     }
 
     // The user names containing the text, or null when the server could not answer.
