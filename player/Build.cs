@@ -24,9 +24,15 @@ public static class Build
 
     public static T Add<T>(string name, Transform parent) where T : Component
     {
-        bool ui = typeof(T).Namespace == "UnityEngine.UI" || typeof(T) == typeof(RectTransform);
+        return (T)Add(typeof(T), name, parent);
+    }
+
+    /// <summary>A new object carrying a component of the type (a UI one gets a RectTransform).</summary>
+    static Component Add(Type type, string name, Transform parent)
+    {
+        bool ui = type.Namespace == "UnityEngine.UI" || type == typeof(RectTransform);
         var go = ui ? Ui(name, parent) : Obj(name, parent);
-        return typeof(T) == typeof(Transform) || typeof(T) == typeof(RectTransform) ? (T)(Component)go.transform : go.AddComponent<T>();
+        return type == typeof(Transform) || type == typeof(RectTransform) ? go.transform : go.AddComponent(type);
     }
 
     public static Text Text(string name, Transform parent, string text = "")
@@ -110,11 +116,7 @@ public static class Build
         if (typeof(Component).IsAssignableFrom(type))
         {
             var existing = Scope(prefabRoot).Where(g => g.name == name).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
-            if (existing != null) return existing;
-            bool ui = type.Namespace == "UnityEngine.UI" || type == typeof(RectTransform);
-            var go = ui ? Ui(name, under) : Obj(name, under);
-            if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
-            return go.AddComponent(type);
+            return existing ?? Add(type, name, under);
         }
         var asset = (UnityEngine.Object)Activator.CreateInstance(type, true);
         asset.name = name;
