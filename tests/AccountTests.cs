@@ -8,7 +8,7 @@ public class AccountTests
     public void StartWithSavedCredentialsOpensTheMenuWithTheAccount()
     {
         string name = Server.NewAccount();
-        Server.Post("updateUserInformation.php?", ("username", name), ("password", StringCipher.Encrypt("secret")), ("coins", "750"), ("level", "3"));
+        Server.Set(name, ("coins", "750"), ("level", "3"));
         Game.Start(name);
         Assert.Equal(ErrorType.None, ConnectionScript.ins.errorType);
         var screen = Game.Screen();
@@ -47,7 +47,7 @@ public class AccountTests
         Game.Do("press InitializationMenuScript.RegisterWithUsernameAndPasswordButtonPressed");
         Assert.Contains("ACCOUNT CREATED !", Game.Screen());
         Assert.Equal(name, UserData.USERNAME);
-        Assert.StartsWith("SUCCES", Server.Post("loginWithUserAndPass.php?", ("username", name), ("password", StringCipher.Encrypt("secret1"))));
+        Assert.StartsWith("SUCCES", Server.Login(name, "secret1"));
 
         Game.Start();
         Game.Do("click LoginGroup/ToRegister");
@@ -167,7 +167,7 @@ public class AccountTests
         int coins = UserData.ins.GetCoins();
         Assert.InRange(coins, 30, 239);
         Assert.Contains("Canvas/TopBar/Coins | Text | " + coins, box);
-        Assert.Contains("P;" + name + ";" + coins + ";", Server.Post("loginWithUserAndPass.php?", ("username", name), ("password", StringCipher.Encrypt("secret"))));
+        Assert.Contains("P;" + name + ";" + coins + ";", Server.Login(name));
         World.Frames(2);
         Assert.Matches(@"Boxes/Box1 \| Button \| 1:59:5\d", Game.Screen());
         Game.NoErrors();
@@ -177,7 +177,7 @@ public class AccountTests
     public void LeaderboardListsThePlayersByElo()
     {
         string name = Server.NewAccount();
-        Server.Post("updateUserInformation.php?", ("username", name), ("password", StringCipher.Encrypt("secret")), ("elo", "999999"));
+        Server.Set(name, ("elo", "999999"));
         Game.Start(name);
         Game.Do("press InitializationMenuScript.ButtonPressed leaderboard");
         Assert.True(World.RunUntil(() => Game.Screen().Contains("LeaderboardLine(Clone)")));
@@ -194,7 +194,7 @@ public class AccountTests
     public void RedeemingAnAchievementPaysItsReward()
     {
         string name = Server.NewAccount();
-        Server.Post("updateUserInformation.php?", ("username", name), ("password", StringCipher.Encrypt("secret")), ("coins", "100"), ("achievements", "111111111111111|100000000000000"));
+        Server.Set(name, ("coins", "100"), ("achievements", "111111111111111|100000000000000"));
         Game.Start(name);
         Game.Do("press InitializationMenuScript.ButtonPressed achievement");
         World.Frames(2);
@@ -204,8 +204,8 @@ public class AccountTests
         Assert.Contains("Row_preparator/Done | Text | DONE", screen);
         Assert.Contains("Canvas/Completed | Text | COMPLETED : 1/19", screen);
         Assert.Equal(110, UserData.ins.GetCoins());
-        Assert.Contains(";110;1;0;", Server.Post("loginWithUserAndPass.php?", ("username", name), ("password", StringCipher.Encrypt("secret"))));
-        Assert.Contains(";211111111111111|100000000000000;", Server.Post("loginWithUserAndPass.php?", ("username", name), ("password", StringCipher.Encrypt("secret"))));
+        Assert.Contains(";110;1;0;", Server.Login(name));
+        Assert.Contains(";211111111111111|100000000000000;", Server.Login(name));
         Game.NoErrors();
     }
 }

@@ -5,8 +5,6 @@ using Xunit;
 [Collection("server")]
 public class GameOverTests
 {
-    static string Login(string name) { return Server.Post("loginWithUserAndPass.php?", ("username", name), ("password", StringCipher.Encrypt("secret"))); }
-
     /// <summary>The single-player manager as a finished match hands it to the game-over scene.</summary>
     static SinglePlayerScript FinishedMatch(TankColors winner, int kills, int damage)
     {
@@ -38,7 +36,7 @@ public class GameOverTests
         Assert.Equal(2, UserData.ins.GetLevel());
         Assert.Equal(30, UserData.ins.GetXp());
         Assert.Equal(132, UserData.ins.GetCoins());
-        string record = Login(name);
+        string record = Server.Login(name);
         Assert.Contains("P;" + name + ";132;2;30;", record);
         Assert.Contains(";1|2;", record);
         Assert.Equal('1', AchievementsScript.ins.achsValues[0]);
@@ -80,7 +78,7 @@ public class GameOverTests
             Assert.Contains("Canvas/WatchVideo | Button | THANKS FOR\\nWATCHING ! (disabled)", Game.Screen());
             Assert.Contains("Canvas/Rewards/Coins | Text | " + 4 * coins, Game.Screen());
             Assert.Equal(1, UserData.ConvertStringToInt(AchievementsScript.ins.respected));
-            Assert.Contains(";" + UserData.ins.GetCoins() + ";", Login(name));
+            Assert.Contains(";" + UserData.ins.GetCoins() + ";", Server.Login(name));
 
             Game.Do("click Canvas/Replay");
             Assert.True(World.RunUntil(() => Engine.ActiveScene == "GameScene"));

@@ -6,15 +6,6 @@ using Xunit;
 [Collection("server")]
 public class MenuScreensTests
 {
-    static string Login(string name) { return Server.Post("loginWithUserAndPass.php?", ("username", name), ("password", StringCipher.Encrypt("secret"))); }
-
-    static void SetOnServer(string name, params (string, string)[] fields)
-    {
-        var form = new System.Collections.Generic.List<(string, string)> { ("username", name), ("password", StringCipher.Encrypt("secret")) };
-        form.AddRange(fields);
-        Server.Post("updateUserInformation.php?", form.ToArray());
-    }
-
     static void OpenScene(string command, string scene)
     {
         Game.Do(command);
@@ -26,7 +17,7 @@ public class MenuScreensTests
     public void StoreDeclinesThePackAndCreditsAPaidOne()
     {
         string name = Server.NewAccount();
-        SetOnServer(name, ("coins", "300"));
+        Server.Set(name, ("coins", "300"));
         Game.Start(name);
         OpenScene("press InitializationMenuScript.ButtonPressed store", "StoreScene");
         Game.Do("click Packs/Coins5000");
@@ -41,7 +32,7 @@ public class MenuScreensTests
         Assert.Equal(PurchaseProcessingResult.Complete, paid);
         Assert.Equal(1300, UserData.ins.GetCoins());
         Assert.True(UserData.I_USE_MONEY);
-        Assert.Contains("P;" + name + ";1300;", Login(name));
+        Assert.Contains("P;" + name + ";1300;", Server.Login(name));
         Assert.Contains("Canvas/Packs/Coins1000 | Button | 1000 COINS", Game.Screen());
         Game.Do("click Packs/Back");
         Assert.True(World.RunUntil(() => Engine.ActiveScene == "MenuScene"));
@@ -52,7 +43,7 @@ public class MenuScreensTests
     public void GarageBrowsesBuysTanksAndUpgradesWeapons()
     {
         string name = Server.NewAccount();
-        SetOnServer(name, ("coins", "5300"), ("level", "2"));
+        Server.Set(name, ("coins", "5300"), ("level", "2"));
         Game.Start(name);
         OpenScene("press InitializationMenuScript.GoToGaraje", "GarajeScene");
         Assert.Contains("Canvas/SelectOrBuy | Button | SELECTED", Game.Screen());
@@ -67,7 +58,7 @@ public class MenuScreensTests
         Game.Do("click LaserDamage/Upgrade");
         Assert.Contains("WeaponsCanvas/Scroll/LaserDamage/Level | Text | LEVEL : 2 / " + (Matrix.maxLaserDamageLevel[0] + 1), Game.Screen());
         Assert.Equal(5300 - cost, UserData.ins.GetCoins());
-        Assert.Contains(";" + (5300 - cost) + ";2;0;100000000000000;;;000000000000000;000000000000000;100000000000000;", Login(name));
+        Assert.Contains(";" + (5300 - cost) + ";2;0;100000000000000;;;000000000000000;000000000000000;100000000000000;", Server.Login(name));
         Game.Do("click WeaponsCanvas/Close");
 
         Game.Do("click Canvas/RightArrow");
@@ -82,7 +73,7 @@ public class MenuScreensTests
         Assert.Contains("Canvas/SelectOrBuy | Button | SELECTED", Game.Screen());
         Assert.Equal(1, UserData.SELECTED_TANK);
         Assert.True(UserData.ins.IsTankBought(1));
-        Assert.Contains(";110000000000000;", Login(name));
+        Assert.Contains(";110000000000000;", Server.Login(name));
 
         for (int i = 0; i < 5; i++) Game.Do("click Canvas/RightArrow");
         Assert.Contains("ComingSoon | Text | COMING SOON", Game.Screen());
@@ -94,7 +85,7 @@ public class MenuScreensTests
     public void WeaponRowsShowLevelsAndPricesAndNotEnoughCoinsReturnsToThem()
     {
         string name = Server.NewAccount();
-        SetOnServer(name, ("coins", "10"), ("laserLength", "400000000000000"));
+        Server.Set(name, ("coins", "10"), ("laserLength", "400000000000000"));
         Game.Start(name);
         OpenScene("press InitializationMenuScript.GoToGaraje", "GarajeScene");
         Game.Do("click Canvas/Weapons");
@@ -105,7 +96,7 @@ public class MenuScreensTests
         Assert.DoesNotContain("LaserLength/Upgrade/CoinIcon", screen);
         Assert.Contains("BombRadius/Upgrade | Button | " + UserData.ins.CostForGunAtLevel(0, UpGun.BombRadius), screen);
         Game.Do("click LaserLength/Upgrade");
-        Assert.Contains(";400000000000000;", Login(name));
+        Assert.Contains(";400000000000000;", Server.Login(name));
 
         Game.Do("click BombRadius/Upgrade");
         Assert.DoesNotContain("WeaponsCanvas", Game.Screen());
@@ -130,7 +121,7 @@ public class MenuScreensTests
         Assert.Contains("SearchScroll/Panel/PlayerLine(Clone)/Name | Text | " + b, Game.Screen());
         Game.Do("click PlayerLine(Clone)/Add");
         Assert.DoesNotContain("PlayerLine(Clone)", Game.Screen());
-        Assert.Contains(";" + a + ";", Server.Post("loginWithUserAndPass.php?", ("username", b), ("password", StringCipher.Encrypt("secret"))));
+        Assert.Contains(";" + a + ";", Server.Login(b));
 
         Game.Start(b);
         Assert.Contains("Canvas/PlayWithFriends/Notifications | Text | 1", Game.Screen());

@@ -58,6 +58,20 @@ public sealed class Server : IDisposable
         return name;
     }
 
+    /// <summary>The player record the server gives at login (after the answer's first line).</summary>
+    public static string Login(string name, string password = "secret")
+    {
+        return Post("loginWithUserAndPass.php?", ("username", name), ("password", StringCipher.Encrypt(password)));
+    }
+
+    /// <summary>Sets fields of an account's record, as the game's updates do.</summary>
+    public static void Set(string name, params (string, string)[] fields)
+    {
+        var form = new List<(string, string)> { ("username", name), ("password", StringCipher.Encrypt("secret")) };
+        form.AddRange(fields);
+        Post("updateUserInformation.php?", form.ToArray());
+    }
+
     public void Dispose()
     {
         try { process.Kill(); } catch (Exception) { }

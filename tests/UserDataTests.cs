@@ -7,8 +7,7 @@ public class UserDataTests
 {
     static UserData NewUserData()
     {
-        Engine.Reset();
-        PlayerPrefs.FilePath = null;
+        World.Fresh();
         return new GameObject("UserData").AddComponent<UserData>();
     }
 
