@@ -159,7 +159,7 @@ public class AccountTests
         string name = Server.NewAccount();
         Game.Start(name);
         Assert.DoesNotContain("Boxes/Box1", Game.Screen());
-        Game.Do("wait 0.3");
+        Assert.True(World.RunUntil(() => InitializationMenuScript.ins._miniPanel.localPosition.x == 45), "the mini buttons did not slide open");
         Game.Do("click MiniButtons/Open");
         Game.Do("click Boxes/Box1");
         var box = Game.Screen();

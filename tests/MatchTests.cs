@@ -21,6 +21,27 @@ public class MatchTests
             if (t.AI_Controller && !t.isDead) t.DecreaseLifeWith(255);
     }
 
+    /// <summary>Turns the player's tank to the nearest AI tank and shoots, again after each reload
+    /// (the AI tanks move, and a crate may have changed the weapon), until a shot does damage or
+    /// the seconds of game time pass.</summary>
+    static bool ShootUntilAnAiTankIsHit(TankPlayerScript player, float seconds)
+    {
+        float end = Time.unscaledTime + seconds;
+        while (ManagerScript.ins.damageTaken == 0 && Time.unscaledTime < end)
+        {
+            Assert.False(player.isDead, "the player's tank was destroyed before it hit");
+            Assert.True(World.RunUntil(() => GunsScript.ins.refillTimePercent >= 1, 12));
+            var target = Object.FindObjectsOfType<TankPlayerScript>().Where(t => t.AI_Controller && !t.isDead)
+                .OrderBy(t => Vector2.Distance(t.transform.position, player.transform.position)).First();
+            Vector2 aim = target.transform.position - player.transform.position;
+            player.transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(-aim.x, aim.y) * Mathf.Rad2Deg);
+            Game.Do("key X 0.1");
+            Assert.True(GunsScript.ins.refillTimePercent < 1, "the tank did not shoot");
+            World.RunUntil(() => ManagerScript.ins.damageTaken > 0, 2);
+        }
+        return ManagerScript.ins.damageTaken > 0;
+    }
+
     [Fact]
     public void MatchIsPlayedRoundByRoundToTheGameOver()
     {
@@ -33,13 +54,8 @@ public class MatchTests
         Game.Do("key W 0.5");
         Assert.True(player.transform.position.y > y + 0.3f, "the tank did not drive forward");
 
-        var red = Tank("Red");
-        Vector2 aim = red.transform.position - player.transform.position;
-        player.transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(-aim.x, aim.y) * Mathf.Rad2Deg);
-        Game.Do("key X 0.1");
-        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("GunBall"));
-        Assert.True(World.RunUntil(() => ManagerScript.ins.damageTaken > 0, 5), "the shot did not reach the AI tank");
-        Assert.True(red.lifePercent < 100);
+        Assert.True(ShootUntilAnAiTankIsHit(player, 60), "no shot reached an AI tank");
+        Assert.Contains(Object.FindObjectsOfType<TankPlayerScript>(), t => t.AI_Controller && t.lifePercent < 100);
 
         KillTheAiTanks();
         Assert.True(World.RunUntil(() => SinglePlayerScript.instance.roundNumber == 2 && GameObject.Find("LoadingScreen") == null && Tank("Blue") != null, 10));

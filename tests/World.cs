@@ -14,11 +14,12 @@ public static class World
 
     public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
 
-    /// <summary>Runs frames until the condition holds or the real seconds pass.</summary>
+    /// <summary>Runs frames until the condition holds or the seconds of game time (unscaled, so
+    /// a paused game counts too) pass: a slow machine runs fewer frames, not less of the game.</summary>
     public static bool RunUntil(Func<bool> done, double seconds = 10)
     {
-        var end = DateTime.UtcNow.AddSeconds(seconds);
-        while (DateTime.UtcNow < end)
+        double end = Time.unscaledTime + seconds;
+        while (Time.unscaledTime < end && !Engine.QuitRequested)
         {
             if (done()) return true;
             Engine.Run(0.02);
