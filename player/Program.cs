@@ -33,6 +33,7 @@ public static class Program
     {
         var parts = line.Split(new[] { ' ' }, 2);
         string rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+        Engine.StartPending();
         switch (parts[0])
         {
             case "wait": Engine.Run(double.Parse(rest, CultureInfo.InvariantCulture)); break;

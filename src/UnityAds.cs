@@ -46,7 +46,7 @@ public class UnityAds : MonoBehaviour
 
 	public bool RewardVideoAvailable()
 	{
-		return Advertisement.isInitialized && Advertisement.IsReady("rewardedVideo");
+		return Advertisement.isInitialized && Advertisement.isReady("rewardedVideo");
 	}
 
 	public bool PlayVideo(Action<ShowResult> callback, bool rewardVideo = false)

@@ -479,6 +479,19 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Calls Start on the live behaviours that have not started: at the top of each
+        /// frame, and before the player hands on a command, as Unity starts every object of a
+        /// loaded scene before any input reaches it.</summary>
+        public static void StartPending()
+        {
+            foreach (var mb in behaviours.ToArray())
+            {
+                if (mb.destroyed || !mb.awoken || mb.started || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
+                mb.started = true;
+                if (Invoke(mb, "Start", new object[0]) is IEnumerator r) StartCoroutine(mb, r);
+            }
+        }
+
         /// <summary>Runs one frame: Start, FixedUpdate, Update, coroutines, LateUpdate, OnGUI,
         /// end-of-frame coroutines, destroys and scene loads.</summary>
         public static void Frame()
@@ -488,12 +501,7 @@ namespace UnityEngine
             lastFrameReal = now;
             Time.Advance(real);
 
-            foreach (var mb in behaviours.ToArray())
-            {
-                if (mb.destroyed || !mb.awoken || mb.started || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
-                mb.started = true;
-                if (Invoke(mb, "Start", new object[0]) is IEnumerator r) StartCoroutine(mb, r);
-            }
+            StartPending();
             Physics2D.Step(Time.deltaTime);
             NavMeshAgent.StepAll(Time.deltaTime);
             Pass("FixedUpdate", mb => mb.started);
