@@ -27,6 +27,9 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady(string placementId = null) { return isInitialized && !isShowing; }
 
+        /// <summary>The lower-case name of the same check, as older SDK versions spell it.</summary>
+        public static bool isReady(string placementId = null) { return IsReady(placementId); }
+
         public static void Show(string placementId = null, ShowOptions options = null)
         {
             if (!IsReady(placementId))
