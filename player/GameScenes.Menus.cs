@@ -79,6 +79,7 @@ public static partial class GameScenes
         garage.rightArrow = Button("RightArrow", canvas, garage, "RightArrowPressed", null, ">");
         garage.selectOrBuyButton = Button("SelectOrBuy", canvas, garage, "SelectOrBuyPressed", null, "");
         garage.selectOrBuyText = garage.selectOrBuyButton.transform.GetChild(0).GetComponent<Text>();
+        table.button = garage.selectOrBuyButton;
         garage.weaponsButton = Button("Weapons", canvas, garage, "WeaponsButtonPressed", null, "WEAPONS");
         Button("Back", canvas, garage, "BackToMenu", null, "BACK");
 
