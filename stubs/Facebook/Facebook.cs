@@ -1,6 +1,7 @@
-// Stand-in for the Facebook SDK (Facebook.Unity, Facebook.MiniJSON): Init calls back, a login signs
-// in as the user in the settings FB_USER_ID and FB_EMAIL (cancelled when FB_USER_ID is unset),
-// "/me" answers that user as JSON, and FeedShare calls back a success.
+// Stand-in for the Facebook SDK (Facebook.Unity, Facebook.MiniJSON): Init calls back, restoring the
+// sign-in of FB_USER_ID as a cached token; a login signs in as the user in the settings FB_USER_ID
+// and FB_EMAIL (cancelled when FB_USER_ID is unset), "/me" answers that user as JSON, and FeedShare
+// calls back a success.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,9 +51,13 @@ namespace Facebook.Unity
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
+        /// <summary>Restores the sign-in of an earlier run, as the SDK restores its cached token:
+        /// signed in as FB_USER_ID when it is set, signed out when it is not.</summary>
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
             IsInitialized = true;
+            string id = Environment.GetEnvironmentVariable("FB_USER_ID");
+            if (!string.IsNullOrEmpty(id)) AccessToken.CurrentAccessToken = new AccessToken(id);
             onInitComplete?.Invoke();
         }
 
