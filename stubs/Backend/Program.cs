@@ -137,7 +137,8 @@ public static class Program
     {
         if (string.IsNullOrEmpty(username)) return "UNABLE TO ADD A NEW USER!";
         if (Find(username) != null) return "USERNAME ALREADY EXIST!";
-        if (!string.IsNullOrEmpty(email) && accounts.Any(a => Same(a.email, email))) return "EMAIL ALREADY EXIST!";
+        // Only the user-name registration checks e-mails; the game has no answer for it on a Facebook sign-up.
+        if (facebookId == string.Empty && !string.IsNullOrEmpty(email) && accounts.Any(a => Same(a.email, email))) return "EMAIL ALREADY EXIST!";
         if (facebookId != string.Empty && accounts.Any(a => a.facebookId == facebookId)) return "UNABLE TO ADD A NEW USER!";
         var account = new Account { username = username, email = email ?? string.Empty, password = password, facebookId = facebookId };
         accounts.Add(account);
