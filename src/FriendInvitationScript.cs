@@ -188,6 +188,7 @@ public class FriendInvitationScript : Photon.MonoBehaviour, IChatClientListener
 				friends.Sort ();
 				if (!friendsStatus.ContainsKey (sender.ToUpper())) {
 					friendsStatus.Add (sender.ToUpper(), 0);
+					friendsOffline.Add (sender.ToUpper ());
 				}
 				if (InitializationFriendsScript.instance != null) {
 					InitializationFriendsScript.instance.AddNewFriend (sender.ToUpper());

@@ -254,6 +254,7 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
                     if(!FriendInvitationScript.instance.friendsStatus.ContainsKey(user))
                     {
                         FriendInvitationScript.instance.friendsStatus.Add(user, 0);
+                        FriendInvitationScript.instance.friendsOffline.Add(user.ToUpper());
                     }
 
                     FriendInvitationScript.instance.friendsRequest.Remove(user);

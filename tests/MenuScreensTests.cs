@@ -132,6 +132,9 @@ public class MenuScreensTests
         Assert.Contains("RequestsGroup/NoRequests | Text | NO FRIEND REQUESTS", Game.Screen());
         Game.Do("click FriendsTab");
         Assert.Contains("FriendsScroll/Panel/FriendLine(Clone)/Name | Text | " + a, Game.Screen());
+        OpenScene("click Canvas/Back", "MenuScene");
+        OpenScene("press InitializationMenuScript.PlayWithFriend", "FriendsScene");
+        Assert.Contains("FriendsScroll/Panel/FriendLine(Clone)/Name | Text | " + a, Game.Screen());
 
         Game.Start(a);
         Assert.Contains(b, FriendInvitationScript.instance.friends);
