@@ -672,7 +672,7 @@ public class InitializationGameOverScript : MonoBehaviour
 
             DatabaseConnectionScript.ins.UpdateCoinsXpLevelEloScoreAndAllAchievements(coins + UserData.ins.GetCoins() + (iIncreaseLevel ? _bonusLevelCoins * level : 0), xpToAdd, iIncreaseLevel ? level : -1, UserData.ins.GetElo());
             UserData.ins.SetXp(xpToAdd);
-            UserData.ins.AdditiveCoins(coins);
+            UserData.ins.AdditiveCoins(coins + (iIncreaseLevel ? _bonusLevelCoins * level : 0));
             coinsText.text = "" + (iWAtchAVideo ? 4 : 2) * (coins + (iIncreaseLevel ? _bonusLevelCoins * level : 0));
             xpText.text = "" + (iWAtchAVideo ? 4 : 2) * xp;
 

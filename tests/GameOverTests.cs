@@ -72,6 +72,8 @@ public class GameOverTests
             Game.Do("click Canvas/Share");
             Assert.True(World.RunUntil(() => Game.Screen().Contains("Canvas/Share | Button | THANKS FOR\\nSHARING ! (disabled)"), 10));
             Assert.Equal('1', AchievementsScript.ins.achsValues[8]);
+            Assert.Equal(2, UserData.ins.GetLevel());
+            Assert.Contains(";" + UserData.ins.GetCoins() + ";2;", Server.Login(name));
 
             Game.Do("click Canvas/WatchVideo");
             World.Frames(2);
