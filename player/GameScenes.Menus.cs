@@ -150,10 +150,19 @@ public static partial class GameScenes
         friends.youHaveNoFriendsText = Build.Text("NoFriends", fg, "YOU HAVE NO FRIENDS YET").gameObject;
         friends.youHaveNoFriendsText.SetActive(false);
         friends.oneOrTowFriendGameObject = Build.Ui("RoomSize", fg);
-        Button("OneFriend", friends.oneOrTowFriendGameObject.transform, friends, "OneFriendOrTwo", 2, "1 FRIEND");
-        Button("TwoFriends", friends.oneOrTowFriendGameObject.transform, friends, "OneFriendOrTwo", 3, "2 FRIENDS");
+        var roomSizes = new[]
+        {
+            Button("OneFriend", friends.oneOrTowFriendGameObject.transform, friends, "OneFriendOrTwo", 2, "1 FRIEND"),
+            Button("TwoFriends", friends.oneOrTowFriendGameObject.transform, friends, "OneFriendOrTwo", 3, "2 FRIENDS"),
+        };
         friends.inviteButton = Button("Invite", fg, friends, "PlayWithFriends", null, "CREATE ROOM").gameObject;
         friends.friendsPanel = Build.Ui("Panel", Build.Ui("FriendsScroll", fg, typeof(ScrollRect)).transform).transform;
+        // Leaving a room hides the list and CREATE ROOM; choosing a room size brings them back.
+        foreach (var size in roomSizes)
+        {
+            size.onClick.AddPersistentListener(friends.friendsPanel.parent.gameObject, "SetActive", true);
+            size.onClick.AddPersistentListener(friends.inviteButton, "SetActive", true);
+        }
         friends.inviteToPlay = Button("InviteToPlay", fg, friends, "PlayWithFriends", null, "INVITE TO PLAY").gameObject;
         friends.inviteToPlay.SetActive(false);
         friends.youAreAlreadyInARoom = Build.Ui("AlreadyInARoom", fg);
