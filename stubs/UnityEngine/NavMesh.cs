@@ -1,7 +1,9 @@
 // Stand-in for Unity's navigation (NavMeshAgent and NavMesh in UnityEngine, as this Unity version
 // has them), reduced to what the match needs: an agent moves straight to its destination at its
-// speed over the ground (the world x-z plane, as on a navmesh), stops at stoppingDistance and faces
-// its direction; a path is the straight line between two points.
+// speed over the ground (the world x-z plane, as on a navmesh), stops at stoppingDistance, keeps
+// apart from the other enabled agents still on their way by their radii (but not from the one it
+// is heading for) and faces its direction; a path is the straight line between two points.
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -33,6 +35,7 @@ namespace UnityEngine
         public float angularSpeed = 120f;
         public float acceleration = 8f;
         public float stoppingDistance;
+        public float radius = 0.5f;
         public bool updatePosition = true;
         public bool updateRotation = true;
         public bool autoBraking = true;
@@ -71,16 +74,34 @@ namespace UnityEngine
             if (d.magnitude <= stoppingDistance) { velocity = Vector3.zero; return; }
             float step = speed * dt;
             Vector3 next = Vector3.MoveTowards(from, to, Mathf.Min(step, d.magnitude - stoppingDistance));
+            if (Blocked(from, next, to)) { velocity = Vector3.zero; return; }
             velocity = d.normalized * speed;
             if (updatePosition) transform.position = next; else simulated = next;
             if (updateRotation) transform.rotation = Quaternion.LookRotation(d.normalized);
         }
 
+        static List<NavMeshAgent> active = new List<NavMeshAgent>();
+
+        /// <summary>A step that comes closer than their two radii to another enabled agent still on
+        /// its way (not one at rest at its destination), unless that agent is where this one is
+        /// going.</summary>
+        bool Blocked(Vector3 from, Vector3 next, Vector3 to)
+        {
+            foreach (var o in active)
+            {
+                if (o == this || !o.enabled || !o.hasPath || o.remainingDistance <= o.stoppingDistance) continue;
+                Vector3 p = o.nextPosition;
+                float d = Vector3.Distance(next, p);
+                if (d < radius + o.radius && d < Vector3.Distance(from, p) && Vector3.Distance(to, p) > o.radius) return true;
+            }
+            return false;
+        }
+
         internal static void StepAll(float dt)
         {
-            foreach (var go in Engine.LiveObjects().Where(g => g.activeInHierarchy))
-                foreach (var a in go.GetComponents<NavMeshAgent>())
-                    if (a.enabled) a.Move(dt);
+            active = Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<NavMeshAgent>()).ToList();
+            foreach (var a in active)
+                if (a.enabled) a.Move(dt);
         }
     }
 }
