@@ -52,7 +52,7 @@ namespace Facebook.Unity
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
         /// <summary>Restores the sign-in of an earlier run, as the SDK restores its cached token:
-        /// signed in as FB_USER_ID when it is set, signed out when it is not.</summary>
+        /// signed in as FB_USER_ID when it is set, left signed out when it is not.</summary>
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
             IsInitialized = true;
