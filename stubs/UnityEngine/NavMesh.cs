@@ -1,8 +1,9 @@
 // Stand-in for Unity's navigation (NavMeshAgent and NavMesh in UnityEngine, as this Unity version
 // has them), reduced to what the match needs: an agent moves straight to its destination at its
-// speed over the ground (the world x-z plane, as on a navmesh), stops at stoppingDistance, keeps
-// apart from the other enabled agents still on their way by their radii (but not from the one it
-// is heading for) and faces its direction; a path is the straight line between two points.
+// speed over the ground (the world x-z plane, as on a navmesh; the remaining distance is measured
+// there too), stops at stoppingDistance, keeps apart from the other enabled agents still on their
+// way by their radii (but not from the one it is heading for), stepping sideways round one in its
+// way, and faces its direction; a path is the straight line between two points.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -54,7 +55,13 @@ namespace UnityEngine
 
         public float remainingDistance
         {
-            get { return target.HasValue ? Vector3.Distance(nextPosition, target.Value) : 0f; }
+            get
+            {
+                if (!target.HasValue) return 0f;
+                Vector3 to = target.Value;
+                to.y = nextPosition.y;
+                return Vector3.Distance(nextPosition, to);
+            }
         }
 
         public bool SetDestination(Vector3 d) { target = d; isStopped = false; return true; }
@@ -74,27 +81,36 @@ namespace UnityEngine
             if (d.magnitude <= stoppingDistance) { velocity = Vector3.zero; return; }
             float step = speed * dt;
             Vector3 next = Vector3.MoveTowards(from, to, Mathf.Min(step, d.magnitude - stoppingDistance));
-            if (Blocked(from, next, to)) { velocity = Vector3.zero; return; }
-            velocity = d.normalized * speed;
+            Vector3 dir = d.normalized;
+            NavMeshAgent o = Blocker(from, next, to);
+            if (o != null)
+            {
+                // Unity's agents steer round each other: step sideways, away from the one in the way.
+                dir = Vector3.Cross(Vector3.up, d.normalized);
+                if (Vector3.Dot(dir, o.nextPosition - from) > 0) dir = -dir;
+                next = from + dir * step;
+                if (Blocker(from, next, to) != null) { velocity = Vector3.zero; return; }
+            }
+            velocity = dir * speed;
             if (updatePosition) transform.position = next; else simulated = next;
             if (updateRotation) transform.rotation = Quaternion.LookRotation(d.normalized);
         }
 
         static List<NavMeshAgent> active = new List<NavMeshAgent>();
 
-        /// <summary>A step that comes closer than their two radii to another enabled agent still on
-        /// its way (not one at rest at its destination), unless that agent is where this one is
-        /// going.</summary>
-        bool Blocked(Vector3 from, Vector3 next, Vector3 to)
+        /// <summary>The agent that a step would come closer to than their two radii: another enabled
+        /// agent still on its way (not one at rest at its destination), unless that agent is where
+        /// this one is going.</summary>
+        NavMeshAgent Blocker(Vector3 from, Vector3 next, Vector3 to)
         {
             foreach (var o in active)
             {
                 if (o == this || !o.enabled || !o.hasPath || o.remainingDistance <= o.stoppingDistance) continue;
                 Vector3 p = o.nextPosition;
                 float d = Vector3.Distance(next, p);
-                if (d < radius + o.radius && d < Vector3.Distance(from, p) && Vector3.Distance(to, p) > o.radius) return true;
+                if (d < radius + o.radius && d < Vector3.Distance(from, p) && Vector3.Distance(to, p) > o.radius) return o;
             }
-            return false;
+            return null;
         }
 
         internal static void StepAll(float dt)
