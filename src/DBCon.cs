@@ -56,17 +56,24 @@ public class DBCon : MonoBehaviour
                     }
                     request.BeginGetResponse(a =>
                     {
-                        var webResponse = request.EndGetResponse(a);
-
-                        var respStream = webResponse.GetResponseStream();
-
-                        using (var streamReader = new StreamReader(respStream))
+                        try
                         {
-                            responseString = streamReader.ReadToEnd();
-                            MyDebug.Log("RESPONSE IN POST DATA IS -> " + responseString);
+                            var webResponse = request.EndGetResponse(a);
+
+                            var respStream = webResponse.GetResponseStream();
+
+                            using (var streamReader = new StreamReader(respStream))
+                            {
+                                responseString = streamReader.ReadToEnd();
+                                MyDebug.Log("RESPONSE IN POST DATA IS -> " + responseString);
+                            }
+                            MyDebug.Log("Post data request completed");
                         }
-                        MyDebug.Log("Post data request completed");
-                        isRequestCallComplete = true;
+                        catch (System.Exception e)
+                        {
+                            MyDebug.LogWarning(e.Message);
+                        }
+                        System.Threading.Volatile.Write(ref isRequestCallComplete, true);
                     }, null);
                 }, null);
             }
@@ -79,13 +86,13 @@ public class DBCon : MonoBehaviour
             
 			if(!postAsync)
             {
-                for(i = 100; !isRequestCallComplete && i > 0;--i)
+                for(i = 100; !System.Threading.Volatile.Read(ref isRequestCallComplete) && i > 0;--i)
                 {
                     System.Threading.Thread.Sleep(50);
                 }
             }
 			
-			if(!isRequestCallComplete)
+			if(!postAsync && !isRequestCallComplete)
             {
 				return connectionTimeOut;
             }

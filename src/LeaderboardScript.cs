@@ -38,7 +38,7 @@ public class LeaderboardScript : MonoBehaviour
         messageText.GetComponent<Text>().text = "LOADING...";
         messageText.GetComponent<Button>().enabled = false;
         float starTime = Time.time;
-        WWW _www = new WWW("http://203.0.113.10/v1/getLeaderboardInfo.php?username=" + UserData.USERNAME);
+        WWW _www = new WWW("http://203.0.113.10/v1/getLeaderboardInfo.php?username=" + System.Uri.EscapeDataString(UserData.USERNAME));
         yield return _www;
         if (_www.error != null || _www.text == "Error")
         {

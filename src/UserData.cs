@@ -276,11 +276,20 @@ public class UserData : MonoBehaviour
 	{
 		get
 		{
-			return PlayerPrefs.GetString("Password", string.Empty);
+			string password = PlayerPrefs.GetString("Password", string.Empty);
+			try
+			{
+				return password == string.Empty ? password : StringCipher.Decrypt(password);
+			}
+			catch (Exception)
+			{
+				// Saved in plain text by an earlier version; the next login saves it encrypted.
+				return password;
+			}
 		}
 		set
 		{
-			PlayerPrefs.SetString("Password", value);
+			PlayerPrefs.SetString("Password", value == string.Empty ? value : StringCipher.Encrypt(value));
 		}
 	}
 

@@ -34,6 +34,16 @@ public class AccountRulesTests
         Assert.True(data.ShouldEntryUnity);
     }
 
+    [Fact]
+    public void PostDataAnswersAServerErrorAtOnceAndDoesNotTimeOutAnAsyncPost()
+    {
+        Game.Start();
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        Assert.Equal(string.Empty, DatabaseConnectionScript.ins.PostData("http://203.0.113.10/v1/noSuchPage.php", "a=b"));
+        Assert.True(watch.Elapsed.TotalSeconds < 4, "a refused request waited for the time-out");
+        Assert.NotEqual(DBCon.connectionTimeOut, DatabaseConnectionScript.ins.PostData(DBCon.searchPlayer, "search=x", true));
+    }
+
     static string LoginMessage(string user, string password)
     {
         Game.Do("type InitializationMenuScript.loginUsername " + user);

@@ -77,6 +77,7 @@ public class AccountTests
         Assert.Contains("Canvas/TopBar/Xp | Text | 0%", screen);
         Assert.Equal(name, UserData.USERNAME);
         Assert.Equal("secret", UserData.PASSWORD);
+        Assert.DoesNotContain("secret", PlayerPrefs.GetString("Password"));
         Game.NoErrors();
     }
 
