@@ -126,7 +126,11 @@ namespace UnityEngine
         static void SleepTree(GameObject go)
         {
             foreach (var c in go.components.ToArray())
+            {
                 if (c is MonoBehaviour mb && mb.awoken && mb.enabled && !mb.destroyed) Invoke(mb, "OnDisable", new object[0]);
+                // As in Unity, deactivating the object stops its behaviours' coroutines.
+                if (c is MonoBehaviour owner) StopAllCoroutines(owner);
+            }
             foreach (var child in go.transform.Children.ToArray())
                 if (child.gameObject.activeSelf) SleepTree(child.gameObject);
         }
