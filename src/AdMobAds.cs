@@ -20,8 +20,8 @@ public class AdMobAds : MonoBehaviour {
     private InterstitialAd interstitial;
     private RewardBasedVideoAd rewardBasedVideo;
     /// <summary>
-    /// Filled only by a successful Show call and never cleared, so later events of the same ad type
-    /// still reach the most recent caller's callback.
+    /// Filled only by a successful Show call and cleared once it has been given the outcome, so
+    /// each viewing reports one result and later events of the same ad type reach no old caller.
     /// </summary>
     private Action<ShowResult> callbackInterstitial;
     private Action<ShowResult> callbackReward;
@@ -109,6 +109,8 @@ public class AdMobAds : MonoBehaviour {
     public void InitInterstitialVideo() {
         string adUnitId = "ca-app-pub-0000000000000000/1111111111";
 
+        if (interstitial != null)
+            interstitial.Destroy();
         interstitial = new InterstitialAd(adUnitId);
         // Register for ad events.
         interstitial.OnAdLoaded += HandleInterstitialLoaded;
@@ -121,6 +123,7 @@ public class AdMobAds : MonoBehaviour {
     void HandleInterstitialLeftApplication(object sender, EventArgs e) {
         if (callbackInterstitial != null) {
             callbackInterstitial(ShowResult.Failed);
+            callbackInterstitial = null;
         }
     }
 
@@ -131,6 +134,7 @@ public class AdMobAds : MonoBehaviour {
     void HandleInterstitialClosed(object sender, EventArgs e) {
         if (callbackInterstitial != null) {
             callbackInterstitial(ShowResult.Finished);
+            callbackInterstitial = null;
         }
     }
 
@@ -142,6 +146,7 @@ public class AdMobAds : MonoBehaviour {
     void HandleInterstitialFailedToLoad(object sender, AdFailedToLoadEventArgs e) {
         if (callbackInterstitial != null) {
             callbackInterstitial(ShowResult.Failed);
+            callbackInterstitial = null;
         }
     }
 
@@ -177,12 +182,13 @@ public class AdMobAds : MonoBehaviour {
     }
 
     /// <summary>
-    /// Closing always reports Failed, even when HandleRewardBasedVideoRewarded has already reported
+    /// Closing reports Failed only when HandleRewardBasedVideoRewarded has not already reported
     /// Finished for the same viewing.
     /// </summary>
     void HandleRewardBasedVideoClosed(object sender, EventArgs e) {
         if (callbackReward != null) {
             callbackReward(ShowResult.Failed);
+            callbackReward = null;
         }
         // Starts loading the next video as soon as this one closes, so RewardVideoAvailable can
         // become true again.
@@ -196,6 +202,7 @@ public class AdMobAds : MonoBehaviour {
     void HandleRewardBasedVideoRewarded(object sender, Reward e) {
         if (callbackReward != null) {
             callbackReward(ShowResult.Finished);
+            callbackReward = null;
         }
     }
 
@@ -210,6 +217,7 @@ public class AdMobAds : MonoBehaviour {
     void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs e) {
         if (callbackReward != null) {
             callbackReward(ShowResult.Failed);
+            callbackReward = null;
         }
     }
 

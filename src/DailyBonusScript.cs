@@ -19,6 +19,7 @@ public class DailyBonusScript : MonoBehaviour {
 	bool isDone;
 	GameObject _l;
 	System.DateTime _lastOpenDate;
+	Coroutine _countDown;
 
 	System.DateTime LastOpenDate
 	{
@@ -38,7 +39,7 @@ public class DailyBonusScript : MonoBehaviour {
 	}
 
 	void Start () {
-		StartCoroutine(CountDown());
+		_countDown = StartCoroutine(CountDown());
 
 	}
 
@@ -108,7 +109,8 @@ public class DailyBonusScript : MonoBehaviour {
 
 		InitializationMenuScript.ins.coinsText.text = string.Empty + UserData.ins.GetCoins ();
 
-		StartCoroutine (CountDown());
+		StopCoroutine (_countDown);
+		_countDown = StartCoroutine (CountDown());
 	}
 
 	void HandleShowResult (ShowResult result)
@@ -244,11 +246,14 @@ public class DailyBonusScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// This restores the pulse animation when a ready box is shown again.
+	/// This restores the pulse animation when a ready box is shown again, or restarts the countdown
+	/// that hiding the box stopped.
 	/// </summary>
 	void OnEnable(){
 		if (isDone)
 			GetComponent<Animator> ().SetBool ("scaleEffect", true);
+		else if (_countDown != null)
+			_countDown = StartCoroutine(CountDown());
 	}
 
 	void AddLightEffect(){

@@ -87,12 +87,17 @@ public class SoundsScript : MonoBehaviour {
 			// Fades the game scene track instead of cutting it, so the two tracks overlap briefly.
 			StopSound(SoundType.GameScene, false);
 			
+			// A fade still under way from an earlier switch is called off at full volume.
+			_stopBackgroundMusicLerp=false;
+			background_1.volume=0.38f;
 			// Playing again while already playing would restart the track from the beginning.
 			if(!background_1.isPlaying)
 				background_1.Play();
 			break;
 		case SoundType.GameScene: // start playing game scene and fade background_1 if  it is playing
 			StopSound(SoundType.Background_1,false);
+			_stopGameSceneMusicLerp=false;
+			gameScene.volume=0.15f;
 			if(!gameScene.isPlaying)
 				gameScene.Play();
 			break;

@@ -23,7 +23,7 @@ public class UnityAds : MonoBehaviour
 	private void Start()
 	{
         string empty = string.Empty;
-        empty = androidGameId;
+        empty = Application.platform == RuntimePlatform.IPhonePlayer ? iosGameId : androidGameId;
         
         if (string.IsNullOrEmpty(empty))
 		{

@@ -159,6 +159,8 @@ public class AccountTests
     {
         string name = Server.NewAccount();
         Game.Start(name);
+        var due = System.DateTime.Now.AddHours(-1);
+        PlayerPrefs.SetString("LastOpenTime2", due.Year + "|" + due.Month + "|" + due.Day + "|" + due.Hour + "|" + due.Minute + "|" + due.Second);
         Assert.DoesNotContain("Boxes/Box1", Game.Screen());
         Assert.True(World.RunUntil(() => InitializationMenuScript.ins._miniPanel.localPosition.x == 45), "the mini buttons did not slide open");
         Game.Do("click MiniButtons/Open");
@@ -171,6 +173,28 @@ public class AccountTests
         Assert.Contains("P;" + name + ";" + coins + ";", Server.Login(name));
         World.Frames(2);
         Assert.Matches(@"Boxes/Box1 \| Button \| 1:59:5\d", Game.Screen());
+
+        // Box2 is still counting: a rewarded video opens it now, and once its six hours have
+        // passed again it glows once, beside the ready Box3.
+        var menu = InitializationMenuScript.ins;
+        var box2 = GameObject.Find("Box2").GetComponent<DailyBonusScript>();
+        Game.Do("click Boxes/Box2");
+        World.Frames(2);
+        Assert.True(UserData.ins.GetCoins() > coins, "the video did not open Box2");
+        Assert.Matches(@"Boxes/Box2 \| Button \| 5:59:5\d", Game.Screen());
+        typeof(DailyBonusScript).GetField("_lastOpenDate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .SetValue(box2, System.DateTime.Now.AddHours(-7));
+        World.RunUntil(() => menu.boxes.GetComponentsInChildren<SpriteRenderer>().Length > 2, 2.5);
+        Assert.Equal(2, menu.boxes.GetComponentsInChildren<SpriteRenderer>().Length);
+
+        // Hiding the boxes stops their countdowns; showing them again starts them anew.
+        var box1 = GameObject.Find("Box1").GetComponent<DailyBonusScript>().text;
+        Assert.True(World.RunUntil(() => menu._miniPanel.localPosition.x == 1050));
+        Game.Do("click MiniButtons/Open");
+        Assert.True(World.RunUntil(() => menu._miniPanel.localPosition.x == 45));
+        string hidden = box1.text;
+        Game.Do("click MiniButtons/Open");
+        Assert.True(World.RunUntil(() => box1.text != hidden, 3), "the countdown stood still");
         Game.NoErrors();
     }
 

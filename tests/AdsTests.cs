@@ -19,8 +19,7 @@ public class AdsTests
         Assert.True(AdMobAds.ins.ShowRewardBasedVideo(r => results.Add(r)));
         Assert.Empty(results);
         World.Frames(1);
-        Assert.Equal(ShowResult.Finished, results[0]);
-        Assert.Equal(ShowResult.Failed, results[1]);
+        Assert.Equal(new[] { ShowResult.Finished }, results);
         Assert.True(AdMobAds.ins.RewardVideoAvailable);
     }
 
