@@ -176,7 +176,7 @@ public class FriendInvitationScript : Photon.MonoBehaviour, IChatClientListener
 					InitializationFriendsScript.instance.AddInvitationFrom (new List<string> () { sender });
 				}
 			} else if (messageText == "#2") {//his invitison is removed
-				friendsInvitations.Remove (sender.ToUpper());
+				friendsInvitations.Remove (sender);
 				if (InitializationFriendsScript.instance != null) {
 					InitializationFriendsScript.instance.RemoveInvitationFrom (sender.ToUpper());
 				}
@@ -263,14 +263,14 @@ public class FriendInvitationScript : Photon.MonoBehaviour, IChatClientListener
 		if (InitializationFriendsScript.instance != null) {
 			if (status == ChatUserStatus.Online) {
 				friendsOffline.Remove (user.ToUpper ());
-				friendsOnline.Add (user.ToUpper ());
+				if (!friendsOnline.Contains (user.ToUpper ())) friendsOnline.Add (user.ToUpper ());
 				friendsOnline.Sort ();
 				InitializationFriendsScript.instance.friendsLineScripts [user.ToUpper ()].ChangeStatusTo (true);
 				InitializationFriendsScript.instance.ReorderFriends ();
 			} else {
-				friendsInvitations.Remove (user.ToUpper ());
+				friendsInvitations.Remove (user);
 				friendsOnline.Remove (user.ToUpper ());
-				friendsOffline.Add (user.ToUpper ());
+				if (!friendsOffline.Contains (user.ToUpper ())) friendsOffline.Add (user.ToUpper ());
 				friendsOffline.Sort ();
 				InitializationFriendsScript.instance.friendsLineScripts [user.ToUpper ()].ChangeStatusTo (false);
 				InitializationFriendsScript.instance.ReorderFriends ();
@@ -281,13 +281,13 @@ public class FriendInvitationScript : Photon.MonoBehaviour, IChatClientListener
 		{
 			if (status != ChatUserStatus.Online) {
 				friendsOnline.Remove (user.ToUpper ());
-				friendsOffline.Add (user.ToUpper ());
+				if (!friendsOffline.Contains (user.ToUpper ())) friendsOffline.Add (user.ToUpper ());
 				friendsOffline.Sort ();
-				friendsInvitations.Remove (user.ToUpper ());
+				friendsInvitations.Remove (user);
 			} else if (status == ChatUserStatus.Online)
 			{
 				friendsOffline.Remove (user.ToUpper ());
-				friendsOnline.Add (user.ToUpper ());
+				if (!friendsOnline.Contains (user.ToUpper ())) friendsOnline.Add (user.ToUpper ());
 				friendsOnline.Sort ();
 			}
 		}

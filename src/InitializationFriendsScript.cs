@@ -111,19 +111,21 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
 		background.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Backgrounds/BackgroundGameOver" + optionalSize);
 
 		// A missing or disconnected chat client means friend data cannot be trusted, so the screen
-		// returns to the menu. Setup below still runs in this frame.
+		// returns to the menu without setting up.
 		if (FriendInvitationScript.instance.chatClient != null)
 		{
 			if (FriendInvitationScript.instance.chatClient.State.Equals(ChatState.Disconnected))
 			{
 				ConnectionScript.ins.errorType = ErrorType.NoPhoton;
 				BackToMenu();
+				return;
 			}
 		}
 		else
 		{
 			ConnectionScript.ins.errorType = ErrorType.NoPhoton;
 			BackToMenu();
+			return;
 		}
 
 		invitedFriends = new List<string>();
@@ -228,7 +230,7 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
         // Empty names are skipped, so blank entries in the request list never make a line.
         if (user == string.Empty) return;
 
-        youHaveNoFriendsText.SetActive(false);
+        youHaveNoFriendsRequest.SetActive(false);
 
         GameObject newUserRequest = Instantiate(playerLinePrefab);
         newUserRequest.transform.SetParent(friendRequestsPanel);
@@ -499,14 +501,14 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
 
         if (PhotonNetwork.room != null)
         {
+			DisconnectedOtherPlayersFromMyRoom();
+
             PhotonNetwork.LeaveRoom();
 
             if (invitedFriends != null && invitedFriends.Count > 0)
             {
                 FriendInvitationScript.instance.RemoveMyInvitationToFriend(invitedFriends);
             }
-
-			DisconnectedOtherPlayersFromMyRoom();
         }
         else
         {
@@ -865,15 +867,17 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
 			this.youAreAlreadyInARoom.SetActive(true);
 		}
 		
-		// This is called on every join, including rooms owned by others. It passes the stored
-		// username and the current invited list.
-		FriendInvitationScript.instance.InviteFriendsToJoinRoom(PlayerPrefs.GetString("Username"), invitedFriends);
+		// Friends are invited only into this player's own room, the one named after the stored
+		// username.
+		if (PhotonNetwork.room.name.ToUpper().Equals(UserData.USERNAME.ToUpper()))
+			FriendInvitationScript.instance.InviteFriendsToJoinRoom(PlayerPrefs.GetString("Username"), invitedFriends);
 
 		bool needReCheck = true;
 
-		// Other players may still be named "Empty" while they pick a colour, so the scan repeats
-		// until every other player has a real colour name. Each pass resets all three flags first,
-		// so a colour counts as taken only if the latest pass saw it.
+		// Other players may still be named "Empty" while they pick a colour. Names change only
+		// between frames, so then the join is handled again shortly, until every other player has
+		// a real colour name. Each pass resets all three flags first, so a colour counts as taken
+		// only if the latest pass saw it.
 		while(needReCheck)
 		{
 			needReCheck = false;
@@ -906,6 +910,11 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
 					default:
 						break;
 				}
+			}
+			if (needReCheck)
+			{
+				Invoke("OnJoinedRoom", 0.1f);
+				return;
 			}
 		}
 		

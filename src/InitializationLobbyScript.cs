@@ -360,10 +360,9 @@ public class InitializationLobbyScript : Photon.MonoBehaviour
             MyDebug.Log("JOINED TO ROOM");
 
             bool checkIsEmpty = true;
-            // If any other player is still named "Empty", the whole scan is repeated. The flags
-            // are reset on every pass, but colorsById.Add is not guarded, so a second pass that
-            // meets a player already added throws; the catch below then sends the player back to
-            // the menu.
+            // If any other player is still named "Empty", the join is handled again shortly, since
+            // names change only between frames. The flags are reset on every pass, and a player
+            // met again keeps its one entry in colorsById.
             while (checkIsEmpty)
             {
                 checkIsEmpty = false;
@@ -387,7 +386,7 @@ public class InitializationLobbyScript : Photon.MonoBehaviour
                             tankGreenPathFollow.progress = 1;
                             tankGreenPathFollow.StartFollowPath();
                             greenEndAnimation = true;
-                            GameManagerScript.instance.colorsById.Add(aPlayer.ID, TankColors.Green);
+                            GameManagerScript.instance.colorsById[aPlayer.ID] = TankColors.Green;
                             break;
                         case "Blue":
                             blueColorIsFree = false;
@@ -396,7 +395,7 @@ public class InitializationLobbyScript : Photon.MonoBehaviour
                             tankBluePathFollow.progress = 1;
                             tankBluePathFollow.StartFollowPath();
                             blueEndAnimation = true;
-                            GameManagerScript.instance.colorsById.Add(aPlayer.ID, TankColors.Blue);
+                            GameManagerScript.instance.colorsById[aPlayer.ID] = TankColors.Blue;
                             break;
                         case "Red":
                             redColorIsFree = false;
@@ -405,13 +404,18 @@ public class InitializationLobbyScript : Photon.MonoBehaviour
                             tankRedPathFollow.progress = 1;
                             tankRedPathFollow.StartFollowPath();
                             redEndAnimation = true;
-                            GameManagerScript.instance.colorsById.Add(aPlayer.ID, TankColors.Red);
+                            GameManagerScript.instance.colorsById[aPlayer.ID] = TankColors.Red;
                             break;
                         case "Empty":
                             checkIsEmpty = true;
                             break;
                     }
 
+                }
+                if (checkIsEmpty)
+                {
+                    Invoke("OnJoinedRoom", 0.1f);
+                    return;
                 }
             }
 

@@ -123,6 +123,14 @@ public class AccountRulesTests
         Say("#2");
         Assert.DoesNotContain(friend, invitations.friendsInvitations);
 
+        var lower = new ChatClient(new ChatPeer());
+        lower.Connect("app", "0.1", new AuthenticationValues(friend.ToLower()));
+        lower.Service();
+        lower.SendPrivateMessage(name, "#1");
+        lower.SendPrivateMessage(name, "#2");
+        World.Frames(2);
+        Assert.Empty(invitations.friendsInvitations);
+
         Say("#3");
         Assert.Contains(friend, invitations.friends);
         Assert.True(invitations.friendsStatus.ContainsKey(friend));
