@@ -39,6 +39,7 @@ public class BallScript : Photon.MonoBehaviour
   {
     thisTransform = transform;
     thisRigidbody = GetComponent<Rigidbody2D>();
+    syncStartPosition = syncEndPosition = thisTransform.localPosition;
   }
   //at the start we began a coroutine that will destroy our ball after a few seconds, we detect also
   //if the player shot ball hit an tank, because if the ball start inside of a tank direction "the circle cast all"
@@ -52,8 +53,8 @@ public class BallScript : Photon.MonoBehaviour
     //we iterates all hitted childrens
     foreach (RaycastHit2D hit in hits)
     {
-      // Start runs this check for every overlapping tank of either tag, so a kill counted below
-      // does not depend on whether the tank is an enemy.
+      // Start runs this check for every overlapping tank of either tag; as in OnCollisionEnter2D,
+      // the player's totals count only TankEnemy hits.
       if (hit.collider.gameObject.tag == "TankEnemy" || hit.collider.gameObject.tag == "TankPlayer")
       {
 
@@ -63,14 +64,14 @@ public class BallScript : Photon.MonoBehaviour
           // damageTaken, while a returned value of 30 counts no kill and adds the full 20.
           int tempLifeRemoved = hit.collider.gameObject.GetComponent<TankPlayerScript>().DecreaseLifeWith(damage);
 
-          if (_AI == null)
+          if (_AI == null && hit.collider.gameObject.tag == "TankEnemy")
           {
             if (damage >= tempLifeRemoved) { ManagerScript.ins.kills++; }
             if (damage >= tempLifeRemoved)
             { ManagerScript.ins.damageTaken += tempLifeRemoved; }
             else { ManagerScript.ins.damageTaken += damage; }
           }
-          else
+          else if (_AI != null)
           {
             _AI._AIShotAndHitAPlayer = true;
           }
@@ -122,7 +123,7 @@ public class BallScript : Photon.MonoBehaviour
 
         int tempLifeRemoved = col.gameObject.GetComponent<TankPlayerScript>().DecreaseLifeWith(damage);
 
-        // Unlike Start, this path updates the player's totals only for TankEnemy hits.
+        // As in Start, this path updates the player's totals only for TankEnemy hits.
         if (col.gameObject.tag == "TankEnemy" && _AI == null)
         {
           if (damage >= tempLifeRemoved) { ManagerScript.ins.kills++; }

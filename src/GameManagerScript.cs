@@ -71,6 +71,7 @@ public class GameManagerScript : ManagerScript
                     {
                         if (connectedPlayers <= 1)//daca a parasit initieri playeri si m-am ramas numai si eu
                         {
+                            isRoundEnded = true;
                             QuitGame();
                         }
                     }

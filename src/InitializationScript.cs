@@ -100,7 +100,7 @@ public class InitializationScript : MonoBehaviour
 		
 		int labyrinthToLoad = GameManagerScript.instance == null ? Random.Range (0, labyrinthsCount) : GameManagerScript.instance.selectedLabyrinth;
 		GameObject labyrinth = Resources.Load<GameObject> ("Labyrinths/L" + labyrinthToLoad);
-		Vector3 scaleFix = new Vector3 (scale == 0.985 ? 1.73f : 1.73f * scale * 0.95f, 0f, -0.1f);		//Scale Fix && Camera Fix
+		Vector3 scaleFix = new Vector3 (scale == 0.985f ? 1.73f : 1.73f * scale * 0.95f, 0f, -0.1f);		//Scale Fix && Camera Fix
 		GameObject _labyrinth = Instantiate (labyrinth, scaleFix, Quaternion.Euler (0f, 0f, 0f)) as GameObject;
 		this.labyrinth = _labyrinth.transform;
 		this.labyrinth.localScale = new Vector3 (scale, scale, 1);

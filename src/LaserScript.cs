@@ -181,6 +181,7 @@ public class LaserScript : Photon.MonoBehaviour {
             // walls parked on Temp go back to the Wall layer.
             if (rayHitDistance == 0) {
                 laserLength = -1;
+                allLinesHaveBeenDrawn = true;
 
                 if (previousColliders != null) {
                     foreach (GameObject item in previousColliders) {
@@ -234,6 +235,7 @@ public class LaserScript : Photon.MonoBehaviour {
                         GameObject ob = Instantiate(lineRendererObject);
                         LineRenderer lr = ob.GetComponent<LineRenderer>();
                         lr.SetColors(laserColor, laserColor);
+                        lr.SetWidth(laserWidth, laserWidth);
                         lr.SetPosition(0, new Vector3(start.x, start.y, -0.1f));
                         // The end point is pushed 0.15 past the hit along direction so the beam
                         // visibly enters the tank.
@@ -250,7 +252,7 @@ public class LaserScript : Photon.MonoBehaviour {
                     Collider2D[] colliders = Physics2D.OverlapPointAll(rayHit.point);
 
                     foreach (Collider2D item in colliders) {
-                        item.gameObject.layer = tempLayer;
+                        if (item.tag == "Wall") item.gameObject.layer = tempLayer;
                     }
 
                     previousColliders = new GameObject[colliders.Length];
@@ -280,6 +282,7 @@ public class LaserScript : Photon.MonoBehaviour {
                     GameObject ob = Instantiate(lineRendererObject);
                     LineRenderer lr = ob.GetComponent<LineRenderer>();
                     lr.SetColors(laserColor, laserColor);
+                    lr.SetWidth(laserWidth, laserWidth);
                     lr.SetPosition(0, new Vector3(start.x, start.y, -0.1f));
                     lr.SetPosition(1, new Vector3(endPointInLabyrinth.x, endPointInLabyrinth.y, -0.1f));
                     lines.Add(ob);
@@ -288,10 +291,12 @@ public class LaserScript : Photon.MonoBehaviour {
             }
         } else {
             // The beam started inside an enemy tank or a wall, so damage goes straight to
-            // _tankToBeManuallyDestroyed; this branch checks only photonView.isMine.
+            // _tankToBeManuallyDestroyed; this branch checks only photonView.isMine. Nothing is
+            // drawn, so Update removes the laser object.
+            allLinesHaveBeenDrawn = true;
             if (photonView.isMine) {
                 int oldLife = _tankToBeManuallyDestroyed.GetComponent<TankPlayerScript>().DecreaseLifeWith((byte)damage);
-                if (_tankToBeManuallyDestroyed.tag == "TankEnemy") {
+                if (_tankToBeManuallyDestroyed.tag == "TankEnemy" && _AI == null) {
                     ManagerScript.ins.lasers++;
 
                     if (damage >= oldLife) {
@@ -309,8 +314,8 @@ public class LaserScript : Photon.MonoBehaviour {
     }
 
     /// <summary>
-    /// Extends the beam one segment per frame. After it stops, schedules removals one at a time,
-    /// and once lines is empty clears allLinesHaveBeenDrawn.
+    /// Extends the beam one segment per frame. After it stops, schedules removals one at a time;
+    /// a beam that ended without drawing any line clears allLinesHaveBeenDrawn and removes itself.
     /// </summary>
     void Update() {
         if (laserLength > 0) {
@@ -323,6 +328,7 @@ public class LaserScript : Photon.MonoBehaviour {
                 destroyedLastLine = false;
             } else {
                 allLinesHaveBeenDrawn = false;
+                Destroy(gameObject);
             }
         }
     }

@@ -135,6 +135,14 @@ public class LaserTargetScript : MonoBehaviour {
             if (rayHitDistance == 0) {
                 ResetBallsPositionToZeroFromIndex(0);
                 targetLength_Copy = -1;
+
+                if (previousColliders != null) {
+                    foreach (GameObject item in previousColliders) {
+                        if (item.tag == "Wall") {
+                            item.layer = wallLayer;
+                        }
+                    }
+                }
             } else if (rayHit.collider != null) {
                 if (previousColliders != null) {
                     foreach (GameObject item in previousColliders) {
@@ -146,7 +154,7 @@ public class LaserTargetScript : MonoBehaviour {
 
                 // Balls are placed up to the tank and the rest are parked.
                 if (rayHit.collider.tag == "TankPlayer" || rayHit.collider.tag == "TankEnemy") {
-                    SetBallsPosition(start, direction, rayHitDistance);
+                    SetBallsPosition(start, direction, Mathf.Min(rayHitDistance, targetLength_Copy + rayHitDistance));
                     ResetBallsPositionToZeroFromIndex(ballIndex);
 
                     // The AI fires only when the preview reaches a tank other than itself with
@@ -162,10 +170,10 @@ public class LaserTargetScript : MonoBehaviour {
                 } else {
                     Collider2D[] colliders = Physics2D.OverlapPointAll(rayHit.point);
 
-                    // Colliders are parked on Temp only if another segment will follow.
+                    // Walls are parked on Temp only if another segment will follow.
                     if (targetLength_Copy > 0) {
                         foreach (Collider2D item in colliders) {
-                            item.gameObject.layer = tempLayer;
+                            if (item.tag == "Wall") item.gameObject.layer = tempLayer;
                         }
                     }
 

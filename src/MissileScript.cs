@@ -84,7 +84,7 @@ public class MissileScript : MonoBehaviour {
         }
 
         // With no candidate, the missile is removed at once.
-        if (possibleTargets[0] == null && possibleTargets[1] == null) {
+        if (possibleTargets.Length == 0 || (possibleTargets[0] == null && possibleTargets[1] == null)) {
             ManagerScript.ins.DestroyObject(gameObject);
             return;
         }

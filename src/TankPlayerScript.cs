@@ -102,6 +102,9 @@ public class TankPlayerScript : Photon.MonoBehaviour
 	}
 	[PunRPC]
 	private void DecreaseLifeWithRPC(byte damage){
+		// A wreck takes no more hits, so a hit that arrives after the tank died does not explode
+		// it again.
+		if(isDead) return;
 		 if(_flashCoroutine!=null){
 			StopCoroutine(_flashCoroutine);
 		} 

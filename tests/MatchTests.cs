@@ -46,6 +46,7 @@ public class MatchTests
     public void MatchIsPlayedRoundByRoundToTheGameOver()
     {
         StartMatch(Server.NewAccount());
+        Assert.Equal(1.73f, InitializationScript.ins.labyrinth.position.x, 3);
         Assert.Single(GameObject.FindGameObjectsWithTag("TankPlayer"));
         Assert.Equal(2, GameObject.FindGameObjectsWithTag("TankEnemy").Length);
 
@@ -120,5 +121,27 @@ public class MatchTests
         Assert.Equal(before - 100f * 10 / player.tankLife, player.lifePercent, 3);
         World.Frames(2);
         Assert.DoesNotContain(player.transform.Cast<Transform>(), c => c.name == "Shield(Clone)");
+    }
+
+    [Fact]
+    public void AWreckTakesNoMoreHitsAndAMissileWithNoEnemyIsRemoved()
+    {
+        StartMatch(Server.NewAccount());
+        var blue = Tank("Blue");
+        var sprite = blue.GetComponent<SpriteRenderer>();
+        int order = sprite.sortingOrder;
+        blue.DecreaseLifeWith(255);
+        blue.DecreaseLifeWith(255);
+        Assert.True(blue.isDead);
+        Assert.Equal(order - 1, sprite.sortingOrder);
+
+        var enemies = GameObject.FindGameObjectsWithTag("TankEnemy");
+        foreach (var enemy in enemies) enemy.tag = "Untagged";
+        var missile = Object.Instantiate(GunsScript.ins.gunMissile);
+        missile.GetComponent<MissileScript>().color = TankColors.Green;
+        World.Frames(2);
+        foreach (var enemy in enemies) enemy.tag = "TankEnemy";
+        Assert.True(missile == null, "the missile with no target was not removed");
+        Game.NoErrors();
     }
 }
