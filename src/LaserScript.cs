@@ -3,8 +3,8 @@
  * the tank and wall layers, reflects off walls, and subtracts the segment length from laserLength
  * until the budget runs out or a tank is hit. Every segment becomes its own LineRenderer object in
  * lines. Once drawing ends, Update removes them oldest first through the DestroyLines coroutine,
- * and the object destroys itself after the last one. Colliders at each bounce point are moved to
- * the Temp layer for the next cast and put back afterwards.
+ * and the object destroys itself after the last one. Walls at each bounce point are moved to the
+ * Temp layer for the next cast and put back afterwards.
  */
 using UnityEngine;
 using System.Collections;
@@ -46,8 +46,8 @@ public class LaserScript : Photon.MonoBehaviour {
     private Vector2 start, hitPointInLabyrinth;
     private Transform labyrinthTransform;
     /// <summary>
-    /// Colliders found at the last bounce point, parked on Temp so the next ray starting there does
-    /// not hit them at distance zero.
+    /// Colliders found at the last bounce point; its walls are parked on Temp so the next ray
+    /// starting there does not hit them at distance zero.
     /// </summary>
     private GameObject[] previousColliders;
     private float rayHitDistance;
@@ -245,9 +245,9 @@ public class LaserScript : Photon.MonoBehaviour {
                     }
                 }
 
-                // Colliders at the bounce point move to Temp so the next cast from that exact
-                // point does not report them again; they are recorded for restoring on the
-                // following cast.
+                // Walls at the bounce point move to Temp so the next cast from that exact point
+                // does not report them again; they are recorded for restoring on the following
+                // cast.
                 if (laserLength > 0) {
                     Collider2D[] colliders = Physics2D.OverlapPointAll(rayHit.point);
 
