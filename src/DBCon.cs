@@ -32,7 +32,6 @@ public class DBCon : MonoBehaviour
 
     public string PostData(string url, string data, bool postAsync = false)
     {
-        int i;
         string responseString = string.Empty;
         try
         {
@@ -42,8 +41,6 @@ public class DBCon : MonoBehaviour
 
             bool isRequestCallComplete = false;
 
-            responseString = string.Empty;
-			
             try
             {
                 request.BeginGetRequestStream(ar =>
@@ -86,7 +83,7 @@ public class DBCon : MonoBehaviour
             
 			if(!postAsync)
             {
-                for(i = 100; !System.Threading.Volatile.Read(ref isRequestCallComplete) && i > 0;--i)
+                for(int i = 100; !System.Threading.Volatile.Read(ref isRequestCallComplete) && i > 0;--i)
                 {
                     System.Threading.Thread.Sleep(50);
                 }

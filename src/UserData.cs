@@ -41,19 +41,19 @@ public class UserData : MonoBehaviour
 
 	public float rotationSpeedKeyboard = 35f;
 
-	private string Co = string.Empty;
+	private string encryptedCoins = string.Empty;
 
-	private string Le = string.Empty;
+	private string encryptedLevel = string.Empty;
 
-	private string Xp = string.Empty;
+	private string encryptedXp = string.Empty;
 
-	private string Elo = string.Empty;
+	private string encryptedElo = string.Empty;
 
 	private void Awake()
 	{
 		if (ins != null)
 		{
-			UnityEngine.Object.Destroy(ins.gameObject);
+			Destroy(ins.gameObject);
 		}
         ins = this;
 	}
@@ -106,23 +106,23 @@ public class UserData : MonoBehaviour
 
 	public byte GetLevelForTankInfo(byte tank, UpGun tankInfoGun)
 	{
-		string empty = string.Empty;
+		string key = string.Empty;
 		switch (tankInfoGun)
 		{
 		case UpGun.Life:
-			empty = "LifeLevelForTank" + tank;
+			key = "LifeLevelForTank" + tank;
 			break;
 		case UpGun.Speed:
-			empty = "SpeedLevelForTank" + tank;
+			key = "SpeedLevelForTank" + tank;
 			break;
 		case UpGun.Power:
-			empty = "PowerLevelForTank" + tank;
+			key = "PowerLevelForTank" + tank;
 			break;
 		case UpGun.Armor:
-			empty = "ArmorLevelForTank" + tank;
+			key = "ArmorLevelForTank" + tank;
 			break;
 		}
-		return (byte)PlayerPrefs.GetInt(empty);
+		return (byte)PlayerPrefs.GetInt(key);
 	}
 
 	public byte GetValueForTankInfo(byte tank, UpGun tankInfoGun)
@@ -144,25 +144,25 @@ public class UserData : MonoBehaviour
 
 	public int CostForGunAtLevel(byte level, UpGun gun)
 	{
-		float num = 2.8f;
+		float costFactor = 2.8f;
 		switch (gun)
 		{
 		case UpGun.LaserLength:
-			return (int)(num * Matrix.laserLengthCost[level]);
+			return (int)(costFactor * Matrix.laserLengthCost[level]);
 		case UpGun.LaserDamage:
-			return (int)(num * Matrix.laserDamageCost[level]);
+			return (int)(costFactor * Matrix.laserDamageCost[level]);
 		case UpGun.BombRadius:
-			return (int)(num * Matrix.bombRadiusCost[level]);
+			return (int)(costFactor * Matrix.bombRadiusCost[level]);
 		case UpGun.BombDamage:
-			return (int)(num * Matrix.bombDamageCost[level]);
+			return (int)(costFactor * Matrix.bombDamageCost[level]);
 		case UpGun.RocketSpeed:
-			return (int)(num * Matrix.rocketSpeedCost[level]);
+			return (int)(costFactor * Matrix.rocketSpeedCost[level]);
 		case UpGun.RocketDamage:
-			return (int)(num * Matrix.rocketDamageCost[level]);
+			return (int)(costFactor * Matrix.rocketDamageCost[level]);
 		case UpGun.ShieldLife:
-			return (int)(num * Matrix.shieldLifeCost[level]);
+			return (int)(costFactor * Matrix.shieldLifeCost[level]);
 		case UpGun.ShieldDuration:
-			return (int)(num * Matrix.shieldDurationCost[level]);
+			return (int)(costFactor * Matrix.shieldDurationCost[level]);
 		default:
 			return 100000;
 		}
@@ -325,8 +325,7 @@ public class UserData : MonoBehaviour
 		}
 		set
 		{
-			int value2 = (value ? 1 : 0);
-			PlayerPrefs.SetInt("IUseMoney", value2);
+			PlayerPrefs.SetInt("IUseMoney", value ? 1 : 0);
 		}
 	}
 
@@ -347,11 +346,11 @@ public class UserData : MonoBehaviour
 	{
 		get
 		{
-			int @int = PlayerPrefs.GetInt("RATE_US_MATCH_PLAYED");
-			@int++;
-			if (@int < 5)
+			int matchesPlayed = PlayerPrefs.GetInt("RATE_US_MATCH_PLAYED");
+			matchesPlayed++;
+			if (matchesPlayed < 5)
 			{
-				PlayerPrefs.SetInt("RATE_US_MATCH_PLAYED", @int);
+				PlayerPrefs.SetInt("RATE_US_MATCH_PLAYED", matchesPlayed);
 				return false;
 			}
 			return 1 == PlayerPrefs.GetInt("RATE_US_ON_STORE", 1);
@@ -390,38 +389,38 @@ public class UserData : MonoBehaviour
 		}
 		while (true)
 		{
-			uint num = number % 10;
-			number /= 10u;
-			switch (num)
+			uint digit = number % 10;
+			number /= 10;
+			switch (digit)
 			{
-			case 0u:
+			case 0:
 				text = "a" + text;
 				break;
-			case 1u:
+			case 1:
 				text = "b" + text;
 				break;
-			case 2u:
+			case 2:
 				text = "c" + text;
 				break;
-			case 3u:
+			case 3:
 				text = "d" + text;
 				break;
-			case 4u:
+			case 4:
 				text = "e" + text;
 				break;
-			case 5u:
+			case 5:
 				text = "f" + text;
 				break;
-			case 6u:
+			case 6:
 				text = "g" + text;
 				break;
-			case 7u:
+			case 7:
 				text = "h" + text;
 				break;
-			case 8u:
+			case 8:
 				text = "i" + text;
 				break;
-			case 9u:
+			case 9:
 				text = "j" + text;
 				break;
 			}
@@ -440,8 +439,7 @@ public class UserData : MonoBehaviour
 		{
 			return 0;
 		}
-		string text = _string;
-		foreach (char c in text)
+		foreach (char c in _string)
 		{
 			switch (c)
 			{
@@ -482,64 +480,64 @@ public class UserData : MonoBehaviour
 
 	public int GetCoins()
 	{
-		if (Co == string.Empty)
+		if (encryptedCoins == string.Empty)
 		{
 			return 0;
 		}
-		return int.Parse(StringCipher.Decrypt(Co));
+		return int.Parse(StringCipher.Decrypt(encryptedCoins));
 	}
 
 	public void AdditiveCoins(int _c)
 	{
-		int num = GetCoins();
-		num += _c;
-		Co = StringCipher.Encrypt(num.ToString());
+		int coins = GetCoins();
+		coins += _c;
+		encryptedCoins = StringCipher.Encrypt(coins.ToString());
 	}
 
 	public void SetCoins(int _c)
 	{
-		Co = StringCipher.Encrypt(_c.ToString());
+		encryptedCoins = StringCipher.Encrypt(_c.ToString());
 	}
 
 	public byte GetLevel()
 	{
-		if (Le == string.Empty)
+		if (encryptedLevel == string.Empty)
 		{
 			return 1;
 		}
-		return byte.Parse(StringCipher.Decrypt(Le));
+		return byte.Parse(StringCipher.Decrypt(encryptedLevel));
 	}
 
 	public void SetLevel(byte _l)
 	{
-		Le = StringCipher.Encrypt(_l.ToString());
+		encryptedLevel = StringCipher.Encrypt(_l.ToString());
 	}
 
 	public int GetXp()
 	{
-		if (Xp == string.Empty)
+		if (encryptedXp == string.Empty)
 		{
 			return 0;
 		}
-		return int.Parse(StringCipher.Decrypt(Xp));
+		return int.Parse(StringCipher.Decrypt(encryptedXp));
 	}
 
 	public void SetXp(int _x)
 	{
-		Xp = StringCipher.Encrypt(_x.ToString());
+		encryptedXp = StringCipher.Encrypt(_x.ToString());
 	}
 
 	public int GetElo()
 	{
-		if (Elo == string.Empty)
+		if (encryptedElo == string.Empty)
 		{
 			return 0;
 		}
-		return int.Parse(StringCipher.Decrypt(Elo));
+		return int.Parse(StringCipher.Decrypt(encryptedElo));
 	}
 
 	public void SetElo(int _x)
 	{
-		Elo = StringCipher.Encrypt(_x.ToString());
+		encryptedElo = StringCipher.Encrypt(_x.ToString());
 	}
 }
