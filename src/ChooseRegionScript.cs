@@ -27,7 +27,7 @@ public class ChooseRegionScript : MonoBehaviour {
     /// CloseAndApplyButtonPressed each fire the toggle callback, and those calls must not change
     /// currentSelection.
     /// </summary>
-    int _return;//pentru evitarea updatarii la incercarea de activare a regiunii curente
+    int callbacksToSkip;//pentru evitarea updatarii la incercarea de activare a regiunii curente
     GameObject currentRegion;
     [HideInInspector]
     public GameObject currentSelection;
@@ -86,9 +86,9 @@ public class ChooseRegionScript : MonoBehaviour {
     }
     public void SelectRegion(GameObject reg)
     {
-        if (_return > 0)
+        if (callbacksToSkip > 0)
         {
-            _return--;
+            callbacksToSkip--;
             return;
         }
 
@@ -111,7 +111,7 @@ public class ChooseRegionScript : MonoBehaviour {
             // The toggles are put back on the active region while the confirm buttons are shown.
             // currentSelection keeps the pending choice, so OnDisconnectedFromPhoton still reads
             // it.
-            _return = 2;
+            callbacksToSkip = 2;
             currentSelection.GetComponent<Toggle>().isOn = false;
             currentRegion.GetComponent<Toggle>().isOn = true;
         }

@@ -37,8 +37,8 @@ public class LeaderboardScript : MonoBehaviour
         messageText.SetActive(true);
         messageText.GetComponent<Text>().text = "LOADING...";
         messageText.GetComponent<Button>().enabled = false;
-        float starTime = Time.time;
-        WWW _www = new WWW("http://203.0.113.10/v1/getLeaderboardInfo.php?username=" + System.Uri.EscapeDataString(UserData.USERNAME));
+        float startTime = Time.time;
+        WWW _www = new WWW(DBCon.leaderboard + "username=" + System.Uri.EscapeDataString(UserData.USERNAME));
         yield return _www;
         if (_www.error != null || _www.text == "Error")
         {
@@ -53,10 +53,10 @@ public class LeaderboardScript : MonoBehaviour
         }
         // Keeps "LOADING..." visible for at least about 0.6 s. If the request already took longer,
         // the delay is negative and the wait ends at once.
-        yield return new WaitForSeconds(0.6f - (Time.time - starTime));
+        yield return new WaitForSeconds(0.6f - (Time.time - startTime));
         MyDebug.Log(_www.text);
         messageText.SetActive(false);
-        int invitesCountNumber = 0;
+        int linesCount = 0;
         int iteration = 0;
         string[] _users = _www.text.Split(',');
         // float.Parse and int.Parse throw on a malformed reply, which ends the coroutine with the
@@ -85,25 +85,25 @@ public class LeaderboardScript : MonoBehaviour
             string user = _users[i];
             if (string.IsNullOrEmpty(user)) continue;
             iteration++;
-            invitesCountNumber++;
+            linesCount++;
 
             string[] _info = user.Split('|');
-            GameObject newInviteLine = Instantiate(leaderboardUserLinePrefab);
+            GameObject newUserLine = Instantiate(leaderboardUserLinePrefab);
 
-            newInviteLine.transform.SetParent(panel);
-            newInviteLine.transform.localScale = Vector3.one;
+            newUserLine.transform.SetParent(panel);
+            newUserLine.transform.localScale = Vector3.one;
 
-            newInviteLine.transform.GetChild(0).GetComponent<Text>().text = invitesCountNumber + ".";
-            newInviteLine.transform.GetChild(1).GetComponent<Text>().text = _info[0].ToUpper();
-            newInviteLine.transform.GetChild(2).GetComponent<Text>().text = _info[1];
+            newUserLine.transform.GetChild(0).GetComponent<Text>().text = linesCount + ".";
+            newUserLine.transform.GetChild(1).GetComponent<Text>().text = _info[0].ToUpper();
+            newUserLine.transform.GetChild(2).GetComponent<Text>().text = _info[1];
             _rankImg = RankImage(int.Parse(_info[1]), _minEloScore, _maxEloScore);
             if (_rankImg == null)
             {
-                newInviteLine.transform.GetChild(3).GetComponent<Image>().enabled = false;
+                newUserLine.transform.GetChild(3).GetComponent<Image>().enabled = false;
             }
             else
             {
-                newInviteLine.transform.GetChild(3).GetComponent<Image>().sprite = _rankImg;
+                newUserLine.transform.GetChild(3).GetComponent<Image>().sprite = _rankImg;
             }
             // After every 101 rows the panel is resized and the coroutine yields a frame, which
             // spreads long lists across frames instead of stalling one.
@@ -112,14 +112,14 @@ public class LeaderboardScript : MonoBehaviour
                 iteration = 0;
                 // Height is lines times (height + spacing) minus one spacing. For example, 3 lines
                 // of 50 with spacing 10 gives 170, the same as the final formula below.
-                panel.GetComponent<RectTransform>().sizeDelta = new Vector2(panelRectWidth, (lineRectHeight + spacing) * invitesCountNumber - spacing);
+                panel.sizeDelta = new Vector2(panelRectWidth, (lineRectHeight + spacing) * linesCount - spacing);
                 panel.parent.GetComponent<ScrollRect>().verticalNormalizedPosition = 1;
                 yield return new WaitForEndOfFrame();
             }
         }
 
         // With zero rows this gives a height of minus one spacing.
-        panel.GetComponent<RectTransform>().sizeDelta = new Vector2(panelRectWidth, lineRectHeight * invitesCountNumber + spacing * (invitesCountNumber - 1));
+        panel.sizeDelta = new Vector2(panelRectWidth, lineRectHeight * linesCount + spacing * (linesCount - 1));
         panel.parent.GetComponent<ScrollRect>().verticalNormalizedPosition = 1;
     }
 

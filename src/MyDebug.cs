@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.Purchasing;
-using UnityEngine.UI;
 
 /// <summary>
 /// Every logging method here has an empty body, so calls through it produce no output.
