@@ -20,8 +20,4 @@ public class Achievement
     public GameObject completedText;
     public GameObject redeemButton;
     public GameObject doneBanner;
-
-    public Achievement()
-    {
-    }
 }

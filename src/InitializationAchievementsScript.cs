@@ -446,7 +446,7 @@ public class InitializationAchievementsScript : MonoBehaviour {
 			int countAchs = AchievementsScript.ins.levelAvailableAch.Count;
 			// Moves to the next tier but never past countAchs + 1, the value UpdateAchievement
 			// reads as all tiers done. With 5 tiers, a stored 3 becomes 4, and a stored 6 stays 6.
-			levelInt = Mathf.Clamp(levelInt += 1, 1, countAchs + 1);
+			levelInt = Mathf.Clamp(levelInt + 1, 1, countAchs + 1);
 			
 			// char.Parse accepts only a one-character string, so this works only while the new
 			// level stays a single digit, that is, while levelAvailableAch has at most eight
@@ -479,7 +479,7 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		 	// UserData.ConvertStringToInt rather than as digits in achsCurrentLevels.
 		 	int respectedInt = UserData.ConvertStringToInt(AchievementsScript.ins.respectedCurrentLevel);
 			int countAchs = AchievementsScript.ins.respectedAvailableAch.Count;
-			respectedInt = Mathf.Clamp(respectedInt += 1, 1, countAchs + 1);
+			respectedInt = Mathf.Clamp(respectedInt + 1, 1, countAchs + 1);
 
 			// The saved state is the new level, a bar, then the progress number; for example,
 			// level 3 with progress 40 gives "3|40".
@@ -501,7 +501,7 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		{
 		 	int undefeatableInt = UserData.ConvertStringToInt(AchievementsScript.ins.undefeatableCurrentLevel);
 			int countAchs = AchievementsScript.ins.undefeatableAvailableAch.Count;
-			undefeatableInt = Mathf.Clamp(undefeatableInt += 1, 1, countAchs + 1);
+			undefeatableInt = Mathf.Clamp(undefeatableInt + 1, 1, countAchs + 1);
 			
 			string result = undefeatableInt + "|" + UserData.ConvertStringToInt(AchievementsScript.ins.undefeatable);
 
@@ -521,7 +521,7 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		 	// and pays winAvailableAch[3], after which the row shows as done.
 		 	int winInt = UserData.ConvertStringToInt(AchievementsScript.ins.winsCurrentLevel);
 			int countAchs = AchievementsScript.ins.winAvailableAch.Count;
-			winInt = Mathf.Clamp(winInt += 1, 1, countAchs + 1);
+			winInt = Mathf.Clamp(winInt + 1, 1, countAchs + 1);
 			
 			string result = winInt + "|" + UserData.ConvertStringToInt(AchievementsScript.ins.wins);
 
@@ -539,7 +539,7 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		{
 		 	int killInt = UserData.ConvertStringToInt(AchievementsScript.ins.killsCurrentLevel);
 			int countAchs = AchievementsScript.ins.killAvailableAch.Count;
-			killInt = Mathf.Clamp(killInt += 1, 1, countAchs + 1);
+			killInt = Mathf.Clamp(killInt + 1, 1, countAchs + 1);
 			
 			string result = killInt + "|" + UserData.ConvertStringToInt(AchievementsScript.ins.kills);
 
@@ -557,7 +557,7 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		{
 		 	int rocketInt = UserData.ConvertStringToInt(AchievementsScript.ins.rocketsCurrentLevel);
 			int countAchs = AchievementsScript.ins.rocketAvailableAch.Count;
-			rocketInt = Mathf.Clamp(rocketInt += 1, 1, countAchs + 1);
+			rocketInt = Mathf.Clamp(rocketInt + 1, 1, countAchs + 1);
 			
 			string result = rocketInt + "|" + UserData.ConvertStringToInt(AchievementsScript.ins.rockets);
 
@@ -575,7 +575,7 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		{
 		 	int laserInt = UserData.ConvertStringToInt(AchievementsScript.ins.lasersCurrentLevel);
 			int countAchs = AchievementsScript.ins.laserAvailableAch.Count;
-			laserInt = Mathf.Clamp(laserInt += 1, 1, countAchs + 1);
+			laserInt = Mathf.Clamp(laserInt + 1, 1, countAchs + 1);
 			
 			string result = laserInt + "|" + UserData.ConvertStringToInt(AchievementsScript.ins.lasers);
 
@@ -593,7 +593,7 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		{
 		 	int bombInt = UserData.ConvertStringToInt(AchievementsScript.ins.bombsCurrentLevel);
 			int countAchs = AchievementsScript.ins.bombAvailableAch.Count;
-			bombInt = Mathf.Clamp(bombInt += 1, 1, countAchs + 1);
+			bombInt = Mathf.Clamp(bombInt + 1, 1, countAchs + 1);
 			
 			string result = bombInt + "|" + UserData.ConvertStringToInt(AchievementsScript.ins.bombs);
 
@@ -618,10 +618,10 @@ public class InitializationAchievementsScript : MonoBehaviour {
 	/// </summary>
 	private void UpdateAchievement(AchEnum _ach)
 	{
-		// Despite the names, currentLevel holds the progress so far and targetLevel the stored
-		// tier number; countAchs is how many tiers exist.
-		int currentLevel = 0;
-		int targetLevel = 0;
+		// progress is the count so far, storedLevel the stored tier number and countAchs how many
+		// tiers exist.
+		int progress = 0;
+		int storedLevel = 0;
 		int countAchs = 0;
 		bool finish = false;
 		
@@ -635,8 +635,8 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		{
 			// One-shot rows read single chars: progress from achsValues and the flag from
 			// achsCurrentLevels at the same index, so each value is 0 to 9.
-			currentLevel = int.Parse(AchievementsScript.ins.achsValues[0].ToString());
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[0].ToString());
+			progress = int.Parse(AchievementsScript.ins.achsValues[0].ToString());
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[0].ToString());
 			// There is a single tier, so a flag of 1 means active and 2 means finished.
 			countAchs = 1;
 			achInfo = AchievementsScript.ins._achThePreparator;
@@ -647,8 +647,8 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		// second
 		case AchEnum.TheRookie:
 		{
-			currentLevel = int.Parse(AchievementsScript.ins.achsValues[1].ToString());
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[1].ToString());
+			progress = int.Parse(AchievementsScript.ins.achsValues[1].ToString());
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[1].ToString());
 			countAchs = 1;
 			achInfo = AchievementsScript.ins._achTheRookie;
 			achievementUI = _achTheRookie;
@@ -658,8 +658,8 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		// third
 		case AchEnum.Victory:
 		{
-			currentLevel = int.Parse(AchievementsScript.ins.achsValues[2].ToString());
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[2].ToString());
+			progress = int.Parse(AchievementsScript.ins.achsValues[2].ToString());
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[2].ToString());
 			countAchs = 1;
 			achInfo = AchievementsScript.ins._achVictory;
 			achievementUI = _achVictory;
@@ -669,8 +669,8 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		// fourth
 		case AchEnum.TheImmortal:
 		{
-			currentLevel = int.Parse(AchievementsScript.ins.achsValues[3].ToString());
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[3].ToString());
+			progress = int.Parse(AchievementsScript.ins.achsValues[3].ToString());
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[3].ToString());
 			countAchs = 1;
 			achInfo = AchievementsScript.ins._achTheImmortal;
 			achievementUI = _achTheImmortal;
@@ -680,8 +680,8 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		// fifth
 		case AchEnum.Switcherinho:
 		{
-			currentLevel = int.Parse(AchievementsScript.ins.achsValues[4].ToString());
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[4].ToString());
+			progress = int.Parse(AchievementsScript.ins.achsValues[4].ToString());
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[4].ToString());
 			countAchs = 1;
 			achInfo = AchievementsScript.ins._achSwitcherinho;
 			achievementUI = _achSwitcherinho;
@@ -691,8 +691,8 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		// sixth
 		case AchEnum.TwoInOne:
 		{
-			currentLevel = int.Parse(AchievementsScript.ins.achsValues[5].ToString());
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[5].ToString());
+			progress = int.Parse(AchievementsScript.ins.achsValues[5].ToString());
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[5].ToString());
 			countAchs = 1;
 			achInfo = AchievementsScript.ins._achTwoInOne;
 			achievementUI = _achTwoInOne;
@@ -702,8 +702,8 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		// seventh
 		case AchEnum.Kamikaze:
 		{
-			currentLevel = int.Parse(AchievementsScript.ins.achsValues[6].ToString());
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[6].ToString());
+			progress = int.Parse(AchievementsScript.ins.achsValues[6].ToString());
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[6].ToString());
 			countAchs = 1;
 			achInfo = AchievementsScript.ins._achKamikaze;
 			achievementUI = _achKamikaze;
@@ -713,8 +713,8 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		// eighth
 		case AchEnum.WhosYourDaddy:
 		{
-			currentLevel = int.Parse(AchievementsScript.ins.achsValues[7].ToString());
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[7].ToString());
+			progress = int.Parse(AchievementsScript.ins.achsValues[7].ToString());
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[7].ToString());
 			countAchs = 1;
 			achInfo = AchievementsScript.ins._achWhosYourDaddy;
 			achievementUI = _achWhosYourDaddy;
@@ -724,8 +724,8 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		// ninth
 		case AchEnum.Sharing:
 		{
-			currentLevel = int.Parse(AchievementsScript.ins.achsValues[8].ToString());
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[8].ToString());
+			progress = int.Parse(AchievementsScript.ins.achsValues[8].ToString());
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[8].ToString());
 			countAchs = 1;
 			achInfo = AchievementsScript.ins._achSharing;
 			achievementUI = _achSharing;
@@ -735,8 +735,8 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		// tenth
 		case AchEnum.JustABadDay:
 		{
-			currentLevel = int.Parse(AchievementsScript.ins.achsValues[9].ToString());
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[9].ToString());
+			progress = int.Parse(AchievementsScript.ins.achsValues[9].ToString());
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[9].ToString());
 			countAchs = 1;
 			achInfo = AchievementsScript.ins._achJustABadDay;
 			achievementUI = _achJustABadDay;
@@ -746,8 +746,8 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		// eleventh
 		case AchEnum.OnTheEdge:
 		{
-			currentLevel = int.Parse(AchievementsScript.ins.achsValues[10].ToString());
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[10].ToString());
+			progress = int.Parse(AchievementsScript.ins.achsValues[10].ToString());
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[10].ToString());
 			countAchs = 1;
 			achInfo = AchievementsScript.ins._achOnTheEdge;
 			achievementUI = _achOnTheEdge;
@@ -759,82 +759,82 @@ public class InitializationAchievementsScript : MonoBehaviour {
 		{
 			// Progress for the level row is the player's current level from UserData, not a stored
 			// counter.
-			currentLevel = UserData.ins.GetLevel();
-			targetLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[11].ToString());
+			progress = UserData.ins.GetLevel();
+			storedLevel = int.Parse(AchievementsScript.ins.achsCurrentLevels[11].ToString());
 			countAchs = AchievementsScript.ins.levelAvailableAch.Count;
 			// The index is clamped so that a finished level of countAchs + 1 still shows the last
 			// tier's texts; with 5 tiers, level 6 shows index 4.
-			achInfo = AchievementsScript.ins.levelAvailableAch[Mathf.Clamp(targetLevel - 1, 0, countAchs - 1)];
+			achInfo = AchievementsScript.ins.levelAvailableAch[Mathf.Clamp(storedLevel - 1, 0, countAchs - 1)];
 			achievementUI = _levelAch;
 		}
 			break;
 
 		case AchEnum.Undefeatable:
 		{
-			currentLevel = UserData.ConvertStringToInt(AchievementsScript.ins.undefeatable);
-			targetLevel = UserData.ConvertStringToInt(AchievementsScript.ins.undefeatableCurrentLevel);
+			progress = UserData.ConvertStringToInt(AchievementsScript.ins.undefeatable);
+			storedLevel = UserData.ConvertStringToInt(AchievementsScript.ins.undefeatableCurrentLevel);
 			countAchs = AchievementsScript.ins.undefeatableAvailableAch.Count;
-			achInfo = AchievementsScript.ins.undefeatableAvailableAch[Mathf.Clamp(targetLevel - 1, 0, countAchs - 1)];
+			achInfo = AchievementsScript.ins.undefeatableAvailableAch[Mathf.Clamp(storedLevel - 1, 0, countAchs - 1)];
 			achievementUI = _achUndefeatable;
 		}
 			break;
 			
 		case AchEnum.TheRespected:
 		{
-			currentLevel = UserData.ConvertStringToInt(AchievementsScript.ins.respected);
-			targetLevel = UserData.ConvertStringToInt(AchievementsScript.ins.respectedCurrentLevel);
+			progress = UserData.ConvertStringToInt(AchievementsScript.ins.respected);
+			storedLevel = UserData.ConvertStringToInt(AchievementsScript.ins.respectedCurrentLevel);
 			countAchs = AchievementsScript.ins.respectedAvailableAch.Count;
-			achInfo = AchievementsScript.ins.respectedAvailableAch[Mathf.Clamp(targetLevel - 1, 0, countAchs - 1)];
+			achInfo = AchievementsScript.ins.respectedAvailableAch[Mathf.Clamp(storedLevel - 1, 0, countAchs - 1)];
 			achievementUI = _theRespected;
 		}
 			break;
 			
 		case AchEnum.Win:
 		{
-			currentLevel = UserData.ConvertStringToInt(AchievementsScript.ins.wins);
-			targetLevel = UserData.ConvertStringToInt(AchievementsScript.ins.winsCurrentLevel);
+			progress = UserData.ConvertStringToInt(AchievementsScript.ins.wins);
+			storedLevel = UserData.ConvertStringToInt(AchievementsScript.ins.winsCurrentLevel);
 			countAchs = AchievementsScript.ins.winAvailableAch.Count;
-			achInfo = AchievementsScript.ins.winAvailableAch[Mathf.Clamp(targetLevel - 1, 0, countAchs - 1)];
+			achInfo = AchievementsScript.ins.winAvailableAch[Mathf.Clamp(storedLevel - 1, 0, countAchs - 1)];
 			achievementUI = _winAch;
 		}
 			break;
 			
 		case AchEnum.Kill:
 		{
-			currentLevel = UserData.ConvertStringToInt(AchievementsScript.ins.kills);
-			targetLevel = UserData.ConvertStringToInt(AchievementsScript.ins.killsCurrentLevel);
+			progress = UserData.ConvertStringToInt(AchievementsScript.ins.kills);
+			storedLevel = UserData.ConvertStringToInt(AchievementsScript.ins.killsCurrentLevel);
 			countAchs = AchievementsScript.ins.killAvailableAch.Count;
-			achInfo = AchievementsScript.ins.killAvailableAch[Mathf.Clamp(targetLevel - 1, 0, countAchs - 1)];
+			achInfo = AchievementsScript.ins.killAvailableAch[Mathf.Clamp(storedLevel - 1, 0, countAchs - 1)];
 			achievementUI = _killAch;
 		}
 			break;
 			
 		case AchEnum.Rocket:
 		{
-			currentLevel = UserData.ConvertStringToInt(AchievementsScript.ins.rockets);
-			targetLevel = UserData.ConvertStringToInt(AchievementsScript.ins.rocketsCurrentLevel);
+			progress = UserData.ConvertStringToInt(AchievementsScript.ins.rockets);
+			storedLevel = UserData.ConvertStringToInt(AchievementsScript.ins.rocketsCurrentLevel);
 			countAchs = AchievementsScript.ins.rocketAvailableAch.Count;
-			achInfo = AchievementsScript.ins.rocketAvailableAch[Mathf.Clamp(targetLevel - 1, 0, countAchs - 1)];
+			achInfo = AchievementsScript.ins.rocketAvailableAch[Mathf.Clamp(storedLevel - 1, 0, countAchs - 1)];
 			achievementUI = _rocketAch;
 		}
 			break;
 			
 		case AchEnum.Laser:
 		{
-			currentLevel = UserData.ConvertStringToInt(AchievementsScript.ins.lasers);
-			targetLevel = UserData.ConvertStringToInt(AchievementsScript.ins.lasersCurrentLevel);
+			progress = UserData.ConvertStringToInt(AchievementsScript.ins.lasers);
+			storedLevel = UserData.ConvertStringToInt(AchievementsScript.ins.lasersCurrentLevel);
 			countAchs = AchievementsScript.ins.laserAvailableAch.Count;
-			achInfo = AchievementsScript.ins.laserAvailableAch[Mathf.Clamp(targetLevel - 1, 0, countAchs - 1)];
+			achInfo = AchievementsScript.ins.laserAvailableAch[Mathf.Clamp(storedLevel - 1, 0, countAchs - 1)];
 			achievementUI = _laserAch;
 		}
 			break;
 			
 		case AchEnum.Bomb:
 		{
-			currentLevel = UserData.ConvertStringToInt(AchievementsScript.ins.bombs);
-			targetLevel = UserData.ConvertStringToInt(AchievementsScript.ins.bombsCurrentLevel);
+			progress = UserData.ConvertStringToInt(AchievementsScript.ins.bombs);
+			storedLevel = UserData.ConvertStringToInt(AchievementsScript.ins.bombsCurrentLevel);
 			countAchs = AchievementsScript.ins.bombAvailableAch.Count;
-			achInfo = AchievementsScript.ins.bombAvailableAch[Mathf.Clamp(targetLevel - 1, 0, countAchs - 1)];
+			achInfo = AchievementsScript.ins.bombAvailableAch[Mathf.Clamp(storedLevel - 1, 0, countAchs - 1)];
 			achievementUI = _bombAch;
 		}
 			break;
@@ -842,7 +842,7 @@ public class InitializationAchievementsScript : MonoBehaviour {
 
 		// A stored level beyond the last tier means the achievement is done, and each such call
 		// adds one to finished.
-		if(targetLevel > countAchs)
+		if(storedLevel > countAchs)
 		{
 			finish = true;
 			finished++;
@@ -870,12 +870,12 @@ public class InitializationAchievementsScript : MonoBehaviour {
 			achievementUI.doneBanner.SetActive(false);
 
 			// Below the target, the row shows a progress bar; at or above it, the redeem button.
-			if(currentLevel < achInfo.targetValue)
+			if(progress < achInfo.targetValue)
 			{
-				achievementUI.sliderText.text = string.Empty + currentLevel + " / " + achInfo.targetValue;
-				// The bar fills by scaling its x from 0 to 1. The float casts keep integer
+				achievementUI.sliderText.text = string.Empty + progress + " / " + achInfo.targetValue;
+				// The bar fills by scaling its x from 0 to 1. The float cast keeps integer
 				// division from rounding down, so 3 of 10 gives 0.3 rather than 0.
-				achievementUI.slider.localScale = new Vector3((float)currentLevel / (float)achInfo.targetValue, 1, 1);
+				achievementUI.slider.localScale = new Vector3((float)progress / achInfo.targetValue, 1, 1);
 				
 				achievementUI.slider.parent.gameObject.SetActive(true);
 				achievementUI.completedText.SetActive(false);

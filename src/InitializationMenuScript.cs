@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using System.Security;
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.RegularExpressions;
 
 public class InitializationMenuScript : MonoBehaviour
@@ -210,7 +207,7 @@ public class InitializationMenuScript : MonoBehaviour
         else
             logoutText.text = "LOGIN" + "   ";
 
-        float xpProgress = (float)UserData.ins.GetXp() / (float)UserData.ins.xpForCurrentLevel();
+        float xpProgress = (float)UserData.ins.GetXp() / UserData.ins.xpForCurrentLevel();
         xpText.text = string.Empty + (int)Mathf.Clamp(xpProgress * 100.0f, 0f, 100f) + "%";
         xpSlider.value = xpProgress;
 
@@ -260,14 +257,14 @@ public class InitializationMenuScript : MonoBehaviour
                 {
                     CloseMiniButtonsWhenOtherButtonIsPressed();
                     GameObject _prefab = Resources.Load<GameObject>("Leaderboard");
-                    GameObject _l = Instantiate(_prefab);
-                    _l.transform.SetParent(canvas.transform);
-                    _l.transform.localScale = Vector3.one;
-                    _l.GetComponent<RectTransform>().offsetMin = Vector2.zero;
-                    _l.GetComponent<RectTransform>().offsetMax = Vector2.zero;
-                    _l.transform.GetChild(1).GetChild(3).GetComponent<Button>().onClick.AddListener(() =>
+                    GameObject leaderboard = Instantiate(_prefab);
+                    leaderboard.transform.SetParent(canvas.transform);
+                    leaderboard.transform.localScale = Vector3.one;
+                    leaderboard.GetComponent<RectTransform>().offsetMin = Vector2.zero;
+                    leaderboard.GetComponent<RectTransform>().offsetMax = Vector2.zero;
+                    leaderboard.transform.GetChild(1).GetChild(3).GetComponent<Button>().onClick.AddListener(() =>
                     {
-                        Destroy(_l);
+                        Destroy(leaderboard);
                     });
                     break;
                 }
@@ -443,14 +440,14 @@ public class InitializationMenuScript : MonoBehaviour
                 return;
             }
             string[] invalidWords = "update,insert,drop,delete,select,alter,truncate,;,=,|,\",'".Split(',');
-            foreach (string cuv in invalidWords)
+            foreach (string invalidWord in invalidWords)
             {
-                if (username.ToLower().Trim().Contains(cuv))
+                if (username.ToLower().Trim().Contains(invalidWord))
                 {
                     popup.loginErrorText.text = "USERNAME CONTAINS\nINVALID CHARACTERS!";
                     return;
                 }
-                if (password.ToLower().Trim().Contains(cuv))
+                if (password.ToLower().Trim().Contains(invalidWord))
                 {
                     popup.loginErrorText.text = "PASSWORD CONTAINS\nINVALID CHARACTERS!";
                     return;
@@ -510,19 +507,19 @@ public class InitializationMenuScript : MonoBehaviour
             }
 
             string[] invalidWords = "update,insert,drop,delete,select,alter,truncate,;,=,|,\",'".Split(',');
-            foreach (string cuv in invalidWords)
+            foreach (string invalidWord in invalidWords)
             {
-                if (username.ToLower().Trim().Contains(cuv))
+                if (username.ToLower().Trim().Contains(invalidWord))
                 {
                     popup.registerErrorText.text = "USERNAME CONTAINS\nINVALID CHARACTERS!";
                     return;
                 }
-                if (password.ToLower().Trim().Contains(cuv))
+                if (password.ToLower().Trim().Contains(invalidWord))
                 {
                     popup.registerErrorText.text = "PASSWORD CONTAINS\nINVALID CHARACTERS!";
                     return;
                 }
-                if (email.ToLower().Trim().Contains(cuv))
+                if (email.ToLower().Trim().Contains(invalidWord))
                 {
                     popup.registerErrorText.text = "EMAIL CONTAINS\nINVALID CHARACTERS!";
                     return;
@@ -539,7 +536,7 @@ public class InitializationMenuScript : MonoBehaviour
 
             switch (res)
             {
-                case "SUCCES":
+                case DBCon.succes:
                     ConnectionScript.ins.errorType = ErrorType.None;
 
                     ShowPlayerInfo();
@@ -549,23 +546,23 @@ public class InitializationMenuScript : MonoBehaviour
                         "OR YOUR ACCOUNT WILL BE DELETED AFTER 14 DAYS!\n\n" +
                         "CHECK SPAM FOLDER TOO !");
                     break;
-                case "CONNECTION TIME OUT":
+                case DBCon.connectionTimeOut:
                     ConnectionScript.ins.errorType = ErrorType.NoDatabaseCredentials;
                     popup.registerErrorText.text = "DATABASE CONNECTION FAILED!";
                     break;
-                case "UNABLE TO ADD A NEW USER!":
+                case DBCon.unableToAddANewUser:
                     ConnectionScript.ins.errorType = ErrorType.NoDatabaseCredentials;
                     popup.registerErrorText.text = "DATABASE CONNECTION FAILED!";
                     break;
-                case "USERNAME ALREADY EXIST!":
+                case DBCon.userNameAlreadyExist:
                     ConnectionScript.ins.errorType = ErrorType.NoDatabaseCredentials;
                     popup.registerErrorText.text = "USERNAME ALREADY TAKEN";
                     break;
-                case "EMAIL ALREADY EXIST!":
+                case DBCon.emailAlreadyExist:
                     ConnectionScript.ins.errorType = ErrorType.NoDatabaseCredentials;
                     popup.registerErrorText.text = "EMAIL ALREADY TAKEN";
                     break;
-                case "Error":
+                case DBCon.error:
                     ConnectionScript.ins.errorType = ErrorType.NoDatabaseCredentials;
                     popup.registerErrorText.text = "DATABASE CONNECTION FAILED!";
                     break;
@@ -575,13 +572,13 @@ public class InitializationMenuScript : MonoBehaviour
 
     bool IsValidEmail(string strIn)
     {
-        Regex ValidEmailRegex = new Regex(@"^\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$");
+        Regex validEmailRegex = new Regex(@"^\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$");
 
         if (String.IsNullOrEmpty(strIn))
             return false;
 
         // Return true if strIn is in valid e-mail format.
-        return ValidEmailRegex.IsMatch(strIn);
+        return validEmailRegex.IsMatch(strIn);
     }
 
     public void AfterLoginToFacebookWithDatabaseError(ErrorType error)
@@ -618,9 +615,9 @@ public class InitializationMenuScript : MonoBehaviour
             return;
         }
         string[] invalidWords = "update,insert,drop,delete,select,alter,truncate,;,=,|,\",'".Split(',');
-        foreach (string cuv in invalidWords)
+        foreach (string invalidWord in invalidWords)
         {
-            if (userName.ToLower().Trim().Contains(cuv))
+            if (userName.ToLower().Trim().Contains(invalidWord))
             {
                 popup.loginErrorText.text = "USERNAME CONTAINS\nINVALID CHARACTERS!";
                 return;
@@ -632,25 +629,25 @@ public class InitializationMenuScript : MonoBehaviour
         MyDebug.Log("OK - Ma folosesc de FB-UserId la apelul RegisterWithFacebook(....)");
         switch (res)
         {
-            case "SUCCES":
+            case DBCon.succes:
                 ConnectionScript.ins.errorType = ErrorType.None;
                 ShowPlayerInfo();
                 FriendInvitationScript.instance.ConnectToChat();
                 ClosePopup();
                 break;
-            case "CONNECTION TIME OUT":
+            case DBCon.connectionTimeOut:
                 ConnectionScript.ins.errorType = ErrorType.NoDatabaseCredentials;
                 popup.loginErrorText.text = "DATABASE CONNECTION FAILED!";
                 break;
-            case "UNABLE TO ADD A NEW USER!":
+            case DBCon.unableToAddANewUser:
                 ConnectionScript.ins.errorType = ErrorType.NoDatabaseCredentials;
                 popup.loginErrorText.text = "DATABASE CONNECTION FAILED!";
                 break;
-            case "USERNAME ALREADY EXIST!":
+            case DBCon.userNameAlreadyExist:
                 ConnectionScript.ins.errorType = ErrorType.NoDatabaseCredentials;
                 popup.loginErrorText.text = "USERNAME ALREADY TAKEN";
                 break;
-            case "Error":
+            case DBCon.error:
                 ConnectionScript.ins.errorType = ErrorType.NoDatabaseCredentials;
                 popup.loginErrorText.text = "DATABASE CONNECTION FAILED!";
                 break;
