@@ -17,7 +17,7 @@ public class DailyBonusScript : MonoBehaviour {
 	public Text text;
 	public GameObject videoIcon;
 	bool isDone;
-	GameObject _l;
+	GameObject lightEffect;
 	System.DateTime _lastOpenDate;
 	Coroutine _countDown;
 
@@ -27,8 +27,7 @@ public class DailyBonusScript : MonoBehaviour {
 			// Each box keeps its own key, so boxes with different boxNumber values time
 			// independently.
 			string[] dateStr = PlayerPrefs.GetString("LastOpenTime" + boxNumber, "2017|01|06|18|09|00").Split('|');
-			System.DateTime date = new System.DateTime(int.Parse(dateStr[0]), int.Parse(dateStr[1]), int.Parse(dateStr[2]), int.Parse(dateStr[3]), int.Parse(dateStr[4]), int.Parse(dateStr[5]));
-			return date;
+			return new System.DateTime(int.Parse(dateStr[0]), int.Parse(dateStr[1]), int.Parse(dateStr[2]), int.Parse(dateStr[3]), int.Parse(dateStr[4]), int.Parse(dateStr[5]));
 		}
 		set{
 			// Parts are written without padding, which the int.Parse getter accepts. Precision is
@@ -81,7 +80,7 @@ public class DailyBonusScript : MonoBehaviour {
 		// open time back from PlayerPrefs.
 		LastOpenDate = System.DateTime.Now;
 
-		Destroy (_l);
+		Destroy (lightEffect);
 
 		GetComponent<Animator> ().SetBool ("scaleEffect", false);
 
@@ -174,29 +173,29 @@ public class DailyBonusScript : MonoBehaviour {
 
 				text.text = string.Empty + remainingTime.Hours + ":" + _min + ":" + _sec;
 
-				bool _x;
+				bool videoAvailable;
 
 				if(UserData.ins.ShouldEntryUnityReward)
 				{
-					_x = UnityAds.ins.RewardVideoAvailable();
+					videoAvailable = UnityAds.ins.RewardVideoAvailable();
 					
-					if(!_x)
+					if(!videoAvailable)
 					{
-						_x = AdMobAds.ins.RewardVideoAvailable;
+						videoAvailable = AdMobAds.ins.RewardVideoAvailable;
 					}
 					
 				}
 				else
 				{
-					_x = AdMobAds.ins.RewardVideoAvailable;
+					videoAvailable = AdMobAds.ins.RewardVideoAvailable;
 					
-					if(!_x)
+					if(!videoAvailable)
 					{
-						_x = UnityAds.ins.RewardVideoAvailable();
+						videoAvailable = UnityAds.ins.RewardVideoAvailable();
 					}
 				}
 				
-				if (_x) {
+				if (videoAvailable) {
 					text.text += "\n\nOR\n\n\n";
 
 					if(videoIcon!=null){
@@ -258,11 +257,11 @@ public class DailyBonusScript : MonoBehaviour {
 
 	void AddLightEffect(){
 		var obj = Resources.Load<GameObject> ("BoxLightEffect");
-		_l = Instantiate (obj);
-		_l.transform.SetParent(transform.parent);
-		_l.transform.SetAsFirstSibling();
-		_l.transform.localPosition = new Vector3 (0, 0, 1280);
-		_l.transform.localScale = new Vector3 (12, 12, 100);
+		lightEffect = Instantiate (obj);
+		lightEffect.transform.SetParent(transform.parent);
+		lightEffect.transform.SetAsFirstSibling();
+		lightEffect.transform.localPosition = new Vector3 (0, 0, 1280);
+		lightEffect.transform.localScale = new Vector3 (12, 12, 100);
 		GetComponent<Animator> ().SetBool ("scaleEffect", true);
 	}
 }

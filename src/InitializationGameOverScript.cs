@@ -44,7 +44,7 @@ public class InitializationGameOverScript : MonoBehaviour
     private bool iShareOnFacebook;
     private bool iIncreaseLevel;
     private bool iAmDisconnected;
-    private bool iWAtchAVideo, iPressedWatchAVideo;
+    private bool iWatchAVideo, iPressedWatchAVideo;
     private bool wasSinglePlayer;
     private bool _zoomIn;
 
@@ -79,7 +79,7 @@ public class InitializationGameOverScript : MonoBehaviour
                 eloScoreText.text = eloScoreChange.ToString();
         }
         else
-            eloScoreText.text = 0.ToString();
+            eloScoreText.text = "0";
 
 
         int beforeKills = ManagerScript.ins.kills;
@@ -106,10 +106,10 @@ public class InitializationGameOverScript : MonoBehaviour
 
             if (ManagerScript.ins.iQuitFromGame)
             {
-                int number = 1 + int.Parse(AchievementsScript.ins.achsValues[9].ToString());
-                number = number >= 10 ? 9 : number;
-                MyDebug.LogError(number);
-                AchievementsScript.ins.achsValues[9] = char.Parse(number.ToString());
+                int lossesInARow = 1 + int.Parse(AchievementsScript.ins.achsValues[9].ToString());
+                lossesInARow = lossesInARow >= 10 ? 9 : lossesInARow;
+                MyDebug.LogError(lossesInARow);
+                AchievementsScript.ins.achsValues[9] = char.Parse(lossesInARow.ToString());
                 AchievementsScript.ins.undefeatable = UserData.ConvertIntToString(0);
             }
 
@@ -200,14 +200,14 @@ public class InitializationGameOverScript : MonoBehaviour
             }
 
 
-            float percentajeDamagDid = ManagerScript.ins.damageTaken / (float)ManagerScript.ins.totalTanksLife;
-            percentajeDamagDid = Mathf.Clamp01(percentajeDamagDid);
+            float percentageDamageDid = ManagerScript.ins.damageTaken / (float)ManagerScript.ins.totalTanksLife;
+            percentageDamageDid = Mathf.Clamp01(percentageDamageDid);
 
-            killsAndDamageText.text = beforeKills + " KILLS!\n\nYOU DID " + (int)(percentajeDamagDid * 100) + "%\nDAMAGE TO\nOPPONENTS!";
+            killsAndDamageText.text = beforeKills + " KILLS!\n\nYOU DID " + (int)(percentageDamageDid * 100) + "%\nDAMAGE TO\nOPPONENTS!";
 
 
             coins = Coins(true, beforeKills);
-            xp = Xp(true, percentajeDamagDid) + 50;
+            xp = Xp(true, percentageDamageDid) + 50;
 
             if (ManagerScript.ins.isSinglePlayerMode)
             {
@@ -216,34 +216,34 @@ public class InitializationGameOverScript : MonoBehaviour
             }
 
 
-            int levelDownload = UserData.ins.GetLevel();
+            int newLevel = UserData.ins.GetLevel();
             int xpToAdd = UserData.ins.GetXp() + xp;
 
 
-            if (levelDownload < 30)
+            if (newLevel < 30)
             {
                 int xpRequired = UserData.ins.xpForCurrentLevel(-1);
 
                 while (xpToAdd >= xpRequired)
                 {
                     iIncreaseLevel = true;
-                    levelDownload++;
+                    newLevel++;
                     xpToAdd = xpToAdd - xpRequired;
-                    xpRequired = UserData.ins.xpForCurrentLevel(levelDownload);
+                    xpRequired = UserData.ins.xpForCurrentLevel(newLevel);
 
-                    if (levelDownload == 30)
+                    if (newLevel == 30)
                         break;
                 }
             }
 
-            levelDownload = Mathf.Clamp(levelDownload, 1, 30);
+            newLevel = Mathf.Clamp(newLevel, 1, 30);
 
 
             AchievementsScript.ins.wins = UserData.ConvertIntToString((uint)(1 + UserData.ConvertStringToInt(AchievementsScript.ins.wins)));
-            DatabaseConnectionScript.ins.UpdateCoinsXpLevelEloScoreAndAllAchievements(coins + UserData.ins.GetCoins() + (iIncreaseLevel ? _bonusLevelCoins * levelDownload : 0), xpToAdd, iIncreaseLevel ? levelDownload : -1, UserData.ins.GetElo());
+            DatabaseConnectionScript.ins.UpdateCoinsXpLevelEloScoreAndAllAchievements(coins + UserData.ins.GetCoins() + (iIncreaseLevel ? _bonusLevelCoins * newLevel : 0), xpToAdd, iIncreaseLevel ? newLevel : -1, UserData.ins.GetElo());
             UserData.ins.SetXp(xpToAdd);
-            UserData.ins.AdditiveCoins(coins + (iIncreaseLevel ? _bonusLevelCoins * levelDownload : 0));
-            UserData.ins.SetLevel((byte)(levelDownload));
+            UserData.ins.AdditiveCoins(coins + (iIncreaseLevel ? _bonusLevelCoins * newLevel : 0));
+            UserData.ins.SetLevel((byte)(newLevel));
 
 
             coinsText.text = "" + coins;
@@ -252,10 +252,10 @@ public class InitializationGameOverScript : MonoBehaviour
         else
         {
             AchievementsScript.ins.undefeatable = UserData.ConvertIntToString(0);
-            int numberalso = 1 + int.Parse(AchievementsScript.ins.achsValues[9].ToString());
-            numberalso = numberalso >= 10 ? 9 : numberalso;
-            MyDebug.LogError(numberalso);
-            AchievementsScript.ins.achsValues[9] = char.Parse(numberalso.ToString());
+            int lossesInARow = 1 + int.Parse(AchievementsScript.ins.achsValues[9].ToString());
+            lossesInARow = lossesInARow >= 10 ? 9 : lossesInARow;
+            MyDebug.LogError(lossesInARow);
+            AchievementsScript.ins.achsValues[9] = char.Parse(lossesInARow.ToString());
 
             if (!ManagerScript.ins.isSinglePlayerMode)
                 AchievementsScript.ins.achsValues[1] = '1';
@@ -282,11 +282,11 @@ public class InitializationGameOverScript : MonoBehaviour
             Destroy(lightEffect);
 
 
-            float percentajeDamagDid = ManagerScript.ins.damageTaken / (float)ManagerScript.ins.totalTanksLife;
-            percentajeDamagDid = Mathf.Clamp01(percentajeDamagDid);
+            float percentageDamageDid = ManagerScript.ins.damageTaken / (float)ManagerScript.ins.totalTanksLife;
+            percentageDamageDid = Mathf.Clamp01(percentageDamageDid);
 
             coins = Coins(false, beforeKills);
-            xp = Xp(false, percentajeDamagDid);
+            xp = Xp(false, percentageDamageDid);
 
             if (ManagerScript.ins.isSinglePlayerMode)
             {
@@ -294,36 +294,36 @@ public class InitializationGameOverScript : MonoBehaviour
                 xp /= 2;
             }
 
-            killsAndDamageText.text = beforeKills + " KILLS!\n\nYOU DID " + (int)(percentajeDamagDid * 100) + "%\nDAMAGE TO\nOPPONENTS!";
+            killsAndDamageText.text = beforeKills + " KILLS!\n\nYOU DID " + (int)(percentageDamageDid * 100) + "%\nDAMAGE TO\nOPPONENTS!";
 
 
-            int levelDownload = UserData.ins.GetLevel();
+            int newLevel = UserData.ins.GetLevel();
             int xpToAdd = UserData.ins.GetXp() + xp;
 
 
-            if (levelDownload < 30)
+            if (newLevel < 30)
             {
                 int xpRequired = UserData.ins.xpForCurrentLevel(-1);
 
                 while (xpToAdd >= xpRequired)
                 {
                     iIncreaseLevel = true;
-                    levelDownload++;
+                    newLevel++;
                     xpToAdd = xpToAdd - xpRequired;
-                    xpRequired = UserData.ins.xpForCurrentLevel(levelDownload);
+                    xpRequired = UserData.ins.xpForCurrentLevel(newLevel);
 
-                    if (levelDownload == 30)
+                    if (newLevel == 30)
                         break;
                 }
             }
 
-            levelDownload = Mathf.Clamp(levelDownload, 1, 30);
+            newLevel = Mathf.Clamp(newLevel, 1, 30);
 
 
-            DatabaseConnectionScript.ins.UpdateCoinsXpLevelEloScoreAndAllAchievements(coins + UserData.ins.GetCoins() + (iIncreaseLevel ? _bonusLevelCoins * levelDownload : 0), xpToAdd, iIncreaseLevel ? levelDownload : -1, UserData.ins.GetElo());
+            DatabaseConnectionScript.ins.UpdateCoinsXpLevelEloScoreAndAllAchievements(coins + UserData.ins.GetCoins() + (iIncreaseLevel ? _bonusLevelCoins * newLevel : 0), xpToAdd, iIncreaseLevel ? newLevel : -1, UserData.ins.GetElo());
             UserData.ins.SetXp(xpToAdd);
-            UserData.ins.AdditiveCoins(coins + (iIncreaseLevel ? _bonusLevelCoins * levelDownload : 0));
-            UserData.ins.SetLevel((byte)levelDownload);
+            UserData.ins.AdditiveCoins(coins + (iIncreaseLevel ? _bonusLevelCoins * newLevel : 0));
+            UserData.ins.SetLevel((byte)newLevel);
 
 
             coinsText.text = "" + coins;
@@ -397,7 +397,7 @@ public class InitializationGameOverScript : MonoBehaviour
         }
     }
 
-    int Xp(bool iWon, float percentajeDamage)
+    int Xp(bool iWon, float percentageDamage)
     {
         int level = UserData.ins.GetLevel();
 
@@ -406,9 +406,9 @@ public class InitializationGameOverScript : MonoBehaviour
             int prevXp;
 
             if (iWon)
-                prevXp = (int)(210 * percentajeDamage);
+                prevXp = (int)(210 * percentageDamage);
             else
-                prevXp = (int)(110 * percentajeDamage);
+                prevXp = (int)(110 * percentageDamage);
 
             if (level == 1)
                 return Mathf.Max(prevXp, UserData.ins.xpForCurrentLevel(1));
@@ -418,37 +418,37 @@ public class InitializationGameOverScript : MonoBehaviour
         else if (level < 10)
         {
             if (iWon)
-                return (int)(260 * percentajeDamage);
+                return (int)(260 * percentageDamage);
             else
-                return (int)(110 * percentajeDamage);
+                return (int)(110 * percentageDamage);
         }
         else if (level < 15)
         {
             if (iWon)
-                return (int)(340 * percentajeDamage);
+                return (int)(340 * percentageDamage);
             else
-                return (int)(140 * percentajeDamage);
+                return (int)(140 * percentageDamage);
         }
         else if (level < 20)
         {
             if (iWon)
-                return (int)(380 * percentajeDamage);
+                return (int)(380 * percentageDamage);
             else
-                return (int)(190 * percentajeDamage);
+                return (int)(190 * percentageDamage);
         }
         else if (level < 25)
         {
             if (iWon)
-                return (int)(480 * percentajeDamage);
+                return (int)(480 * percentageDamage);
             else
-                return (int)(140 * percentajeDamage);
+                return (int)(140 * percentageDamage);
         }
         else
         {
             if (iWon)
-                return (int)(510 * percentajeDamage);
+                return (int)(510 * percentageDamage);
             else
-                return (int)(200 * percentajeDamage);
+                return (int)(200 * percentageDamage);
         }
     }
 
@@ -495,10 +495,10 @@ public class InitializationGameOverScript : MonoBehaviour
         float p3 = eloRatingP3;
 
         // Expected score against the second player
-        float Pb = 1.0f / (1.0f + (float)Mathf.Pow(10f, (p2 - p1) / 400f));
+        float Pb = 1.0f / (1.0f + Mathf.Pow(10f, (p2 - p1) / 400f));
 
         // Expected score against the third player
-        float Pa = 1.0f / (1.0f + (float)Mathf.Pow(10f, (p3 - p1) / 400f));
+        float Pa = 1.0f / (1.0f + Mathf.Pow(10f, (p3 - p1) / 400f));
 
 
         // 1 when this player has won, 0 otherwise
@@ -509,15 +509,15 @@ public class InitializationGameOverScript : MonoBehaviour
             ScoreA = ScoreB = 1;
 
 
-        int err = (int)(EloK * (ScoreA - Pb) + EloK * (ScoreB - Pa));
+        int eloChange = (int)(EloK * (ScoreA - Pb) + EloK * (ScoreB - Pa));
 
         // Updating the Elo Ratings 
-        p1 = p1 + err;
+        p1 = p1 + eloChange;
         p1 = (p1 >= 0) ? p1 : 0;
 
         UserData.ins.SetElo((int)p1);
 
-        return err;
+        return eloChange;
     }
 
     IEnumerator WaitAndLoadVideo(float time)
@@ -562,7 +562,7 @@ public class InitializationGameOverScript : MonoBehaviour
                 else
                 {
                     _timeStartZoomIn = Time.time;
-                    UnityEngine.Object.Destroy(flagEffectTransform.GetComponent<Animator>());
+                    Destroy(flagEffectTransform.GetComponent<Animator>());
                     _zoomIn = true;
                 }
 
@@ -673,8 +673,8 @@ public class InitializationGameOverScript : MonoBehaviour
             DatabaseConnectionScript.ins.UpdateCoinsXpLevelEloScoreAndAllAchievements(coins + UserData.ins.GetCoins() + (iIncreaseLevel ? _bonusLevelCoins * level : 0), xpToAdd, iIncreaseLevel ? level : -1, UserData.ins.GetElo());
             UserData.ins.SetXp(xpToAdd);
             UserData.ins.AdditiveCoins(coins + (iIncreaseLevel ? _bonusLevelCoins * level : 0));
-            coinsText.text = "" + (iWAtchAVideo ? 4 : 2) * (coins + (iIncreaseLevel ? _bonusLevelCoins * level : 0));
-            xpText.text = "" + (iWAtchAVideo ? 4 : 2) * xp;
+            coinsText.text = "" + (iWatchAVideo ? 4 : 2) * (coins + (iIncreaseLevel ? _bonusLevelCoins * level : 0));
+            xpText.text = "" + (iWatchAVideo ? 4 : 2) * xp;
 
 
             UserData.ins.SetLevel((byte)(level));
@@ -693,7 +693,7 @@ public class InitializationGameOverScript : MonoBehaviour
                     fbButton.gameObject.SetActive(false);
                     watchVideoButton.gameObject.SetActive(false);
                     _timeStartZoomIn = Time.time;
-                    UnityEngine.Object.Destroy(flagEffectTransform.GetComponent<Animator>());
+                    Destroy(flagEffectTransform.GetComponent<Animator>());
                     _zoomIn = true;
                 }
                 else
@@ -762,7 +762,7 @@ public class InitializationGameOverScript : MonoBehaviour
 
                 if (iPressedWatchAVideo)
                 {
-                    iWAtchAVideo = true;
+                    iWatchAVideo = true;
                     watchVideoText.text = "THANKS FOR\nWATCHING !";
                     watchVideoButton.gameObject.SetActive(true);
                     watchVideoButton.interactable = false;
@@ -811,7 +811,7 @@ public class InitializationGameOverScript : MonoBehaviour
                             fbButton.gameObject.SetActive(false);
                             watchVideoButton.gameObject.SetActive(false);
                             _timeStartZoomIn = Time.time;
-                            UnityEngine.Object.Destroy(flagEffectTransform.GetComponent<Animator>());
+                            Destroy(flagEffectTransform.GetComponent<Animator>());
                             _zoomIn = true;
                         }
                         else
@@ -900,7 +900,7 @@ public class InitializationGameOverScript : MonoBehaviour
             else
             {
                 _timeStartZoomIn = Time.time;
-                UnityEngine.Object.Destroy(flagEffectTransform.GetComponent<Animator>());
+                Destroy(flagEffectTransform.GetComponent<Animator>());
                 _zoomIn = true;
             }
         }
@@ -1131,7 +1131,7 @@ public class InitializationGameOverScript : MonoBehaviour
                 levelUpAnimation = Instantiate<GameObject>(Resources.Load<GameObject>(levelUpPath));
                 levelUpAnimation.transform.SetParent(levelUpParent);
                 levelUpAnimation.GetComponent<RectTransform>().localScale = Vector3.one;
-                levelUpAnimation.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 2507, 0); ;
+                levelUpAnimation.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 2507, 0);
                 StartCoroutine(CreateLevelUpEffect());
             }
         }

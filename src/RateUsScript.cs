@@ -7,7 +7,7 @@ public class RateUsScript : MonoBehaviour
     public Sprite starUnfilled;
     public Sprite starFilled;
     public Image[] stars;
-    private int starsAccored;
+    private int starsGiven;
     private static RateUsScript ins;
 
     void Awake()
@@ -41,9 +41,9 @@ public class RateUsScript : MonoBehaviour
 
                 return;
             }
-            starsAccored = b;
+            starsGiven = b;
 
-            int i = 0;
+            int i;
             for (i = 0; i < b; i++)
             {
                 stars[i].sprite = starFilled;
@@ -55,12 +55,11 @@ public class RateUsScript : MonoBehaviour
             }
         }
 
-        if (b == 0 && starsAccored > 0)
+        if (b == 0 && starsGiven > 0)
         {
-            if (starsAccored > 3)
+            if (starsGiven > 3)
             {
-                string url = string.Empty;
-                url = "https://play.google.com/store/apps/details?id=com.taldetix.mytanks";
+                string url = "https://play.google.com/store/apps/details?id=com.taldetix.mytanks";
                 Application.OpenURL(url);
             }
             text.text = "THANK YOU FOR YOUR SUPPORT !";

@@ -22,12 +22,11 @@ public class UnityAds : MonoBehaviour
 
 	private void Start()
 	{
-        string empty = string.Empty;
-        empty = Application.platform == RuntimePlatform.IPhonePlayer ? iosGameId : androidGameId;
+        string gameId = Application.platform == RuntimePlatform.IPhonePlayer ? iosGameId : androidGameId;
         
-        if (string.IsNullOrEmpty(empty))
+        if (string.IsNullOrEmpty(gameId))
 		{
-			MyDebug.LogError("Failed to initialize Unity Ads. Game ID is null or empty.");
+			MyDebug.LogError("Failed to initialize Unity Ads. Game ID is null or gameId.");
 			return;
 		}
 		if (!Advertisement.isSupported)
@@ -40,8 +39,8 @@ public class UnityAds : MonoBehaviour
 			MyDebug.Log("Unity Ads is already initialized.");
 			return;
 		}
-		MyDebug.Log(string.Format("Initialize Unity Ads using Game ID {0} with Test Mode {1}.", empty, enableTestMode ? "enabled" : "disabled"));
-		Advertisement.Initialize(empty, enableTestMode);
+		MyDebug.Log(string.Format("Initialize Unity Ads using Game ID {0} with Test Mode {1}.", gameId, enableTestMode ? "enabled" : "disabled"));
+		Advertisement.Initialize(gameId, enableTestMode);
 	}
 
 	public bool RewardVideoAvailable()
