@@ -1,4 +1,3 @@
-using UnityEngine.Purchasing;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using ExitGames.Client.Photon.Chat;
@@ -55,7 +54,7 @@ public class FriendInvitationScript : Photon.MonoBehaviour, IChatClientListener
 			MyDebug.Log("CHAT RETURN -> NOT DISCONNECTED STATE");
 			return;
 		}
-		string userName = PlayerPrefs.GetString ("Username", string.Empty);
+		string userName = UserData.USERNAME;
 		if (userName != string.Empty) 
 		{
 			chatClient=new ChatClient(this, ConnectionProtocol.Udp);
@@ -123,7 +122,7 @@ public class FriendInvitationScript : Photon.MonoBehaviour, IChatClientListener
 	}
 	public void OnPrivateMessage (string sender, object message, string channelName)
 	{
-		if (sender != PlayerPrefs.GetString ("Username")) {
+		if (sender != UserData.USERNAME) {
 			string messageText = message.ToString ();
 			string activeScene;
 			if (messageText.StartsWith ("#1")) {
@@ -235,8 +234,8 @@ public class FriendInvitationScript : Photon.MonoBehaviour, IChatClientListener
 				}
 			} else if (messageText == "#5") {//invitation accepted
 				if (InitializationFriendsScript.instance != null && InitializationFriendsScript.instance.friendsLineScripts.ContainsKey (sender)) {
-					FriendLineScript line2 = InitializationFriendsScript.instance.friendsLineScripts [sender];
-					line2.toggle.isOn = false;
+					FriendLineScript line = InitializationFriendsScript.instance.friendsLineScripts [sender];
+					line.toggle.isOn = false;
 				}
 			} else if (messageText == "#6") {//invitation rejected
 				if (InitializationFriendsScript.instance != null && InitializationFriendsScript.instance.friendsLineScripts.ContainsKey (sender)) {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using UnityEngine.SceneManagement;
-using UnityEngine.Purchasing;
 
 using System.Collections.Generic;
 
@@ -188,7 +187,7 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
 		{
 			Destroy(GameManagerScript.instance.gameObject);
 		}
-		GameObject newGameManager = Instantiate(gameManagerPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject newGameManager = Instantiate(gameManagerPrefab, Vector3.zero, Quaternion.identity);
 		newGameManager.GetPhotonView().viewID = 10;
 		DontDestroyOnLoad(newGameManager);
 
@@ -242,7 +241,7 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
             string result = DatabaseConnectionScript.ins.AcceptFriendRequestFrom(user);
             switch (result)
             {
-                case "SUCCES":
+                case DBCon.succes:
                     MyDebug.Log("I ACCEPTED FRIEND REQUEST");
 
                     // Guards keep a repeated accept from adding a duplicate friend or status
@@ -296,13 +295,13 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
                     FriendInvitationScript.instance.chatClient.SendPrivateMessage(user, "#3");
 
                     break;
-                case "Error":
+                case DBCon.error:
                     MyDebug.Log("I ACCEPTED FRIEND REQUEST -> ERROR");
                     break;
-                case "NO ROWS AFFECTED":
+                case DBCon.noRowsAffected:
                     MyDebug.Log("I ACCEPTED FRIEND REQUEST -> NO ROWS AFFECTED");
                     break;
-                case "CONNECTION TIME OUT":
+                case DBCon.connectionTimeOut:
                     MyDebug.Log("I ACCEPTED FRIEND REQUEST -> CONNECTION TIME OUT");
                     break;
             }
@@ -336,14 +335,14 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
 		float height = friendsPanel.GetComponent<RectTransform>().sizeDelta.y;
 		friendsPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(panelRectWidth, height + lineHeight + spacing);
 
-		GameObject _newFriend = Instantiate(friendLinePrefab);
-		_newFriend.transform.SetParent(friendsPanel);
-		_newFriend.transform.localScale = Vector3.one;
-		_newFriend.transform.SetAsFirstSibling();
-		FriendLineScript newFriendLineScript = _newFriend.GetComponent<FriendLineScript>();
+		GameObject newFriendLine = Instantiate(friendLinePrefab);
+		newFriendLine.transform.SetParent(friendsPanel);
+		newFriendLine.transform.localScale = Vector3.one;
+		newFriendLine.transform.SetAsFirstSibling();
+		FriendLineScript newFriendLineScript = newFriendLine.GetComponent<FriendLineScript>();
 		newFriendLineScript.friendName.text = newFriend.ToUpper();
 		this.friendsLineScripts.Add(newFriend.ToUpper(), newFriendLineScript);
-		this.friendsLines.Add(newFriend.ToUpper(), _newFriend);
+		this.friendsLines.Add(newFriend.ToUpper(), newFriendLine);
 
 		youHaveNoFriendsText.SetActive(false);
 	}
@@ -552,10 +551,6 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
 
 					usersCount++;
 
-					// The name is copied into a local for the click handler, keeping each button
-					// tied to its own user.
-					string userHa = user;
-
                     GameObject newUser = Instantiate(playerLinePrefab);
                     newUser.transform.SetParent(searchUsersPanel);
                     newUser.transform.localScale = Vector3.one;
@@ -563,25 +558,25 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
 
                     newUser.transform.GetChild(1).GetComponent<Button>().onClick.AddListener(() => 
 					{ 
-						string result = DatabaseConnectionScript.ins.SendFriendRequestTo(userHa);
+						string result = DatabaseConnectionScript.ins.SendFriendRequestTo(user);
 						switch (result)
 						{
-							case "SUCCES":
+							case DBCon.succes:
 								Vector2 v2 = searchUsersPanel.GetComponent<RectTransform>().sizeDelta;
 								// A successful request removes that line and shrinks the panel by
 								// one line plus gap.
 								searchUsersPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(v2.x, v2.y - lineHeight - spacing);
 								Destroy(newUser);
 
-								FriendInvitationScript.instance.chatClient.SendPrivateMessage(userHa, "#4");
+								FriendInvitationScript.instance.chatClient.SendPrivateMessage(user, "#4");
 								break;
-							case "Error":
+							case DBCon.error:
 								
 								break;
-							case "NO ROWS AFFECTED":
+							case DBCon.noRowsAffected:
 								
 								break;
-							case "CONNECTION TIME OUT":
+							case DBCon.connectionTimeOut:
 								
 								break;
 						}
@@ -870,7 +865,7 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
 		// Friends are invited only into this player's own room, the one named after the stored
 		// username.
 		if (PhotonNetwork.room.name.ToUpper().Equals(UserData.USERNAME.ToUpper()))
-			FriendInvitationScript.instance.InviteFriendsToJoinRoom(PlayerPrefs.GetString("Username"), invitedFriends);
+			FriendInvitationScript.instance.InviteFriendsToJoinRoom(UserData.USERNAME, invitedFriends);
 
 		bool needReCheck = true;
 
@@ -958,7 +953,7 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
 		// The tank label is the enum name up to its first underscore, in upper case. For a name
 		// like Foo_Bar the label is "FOO".
 		string tankName = tank.ToString().Split('_')[0].ToUpper();
-		string username = PlayerPrefs.GetString("Username").ToUpper();
+		string username = UserData.USERNAME.ToUpper();
 
 		// Without a stored username the details line cannot be built, so the client leaves the
 		// room and quits before sending anything.
@@ -980,24 +975,24 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
 	[PunRPC]
 	private void SendNameLevelAndTankRPC2(string data)
 	{
-		string[] splited = data.Split(';');
+		string[] fields = data.Split(';');
 
-		switch (splited[0])
+		switch (fields[0])
 		{
 			case "Green":
 				this.tankGreen.gameObject.SetActive(true);
 				tankGreenText.gameObject.SetActive(true);
-				tankGreenText.text = splited[1] + "\n\n\n" + splited[2] + "\n\n\nLEVEL : " + splited[3];
+				tankGreenText.text = fields[1] + "\n\n\n" + fields[2] + "\n\n\nLEVEL : " + fields[3];
 				break;
 			case "Blue":
 				this.tankBlue.gameObject.SetActive(true);
 				tankBlueText.gameObject.SetActive(true);
-				tankBlueText.text = splited[1] + "\n\n\n" + splited[2] + "\n\n\nLEVEL : " + splited[3];
+				tankBlueText.text = fields[1] + "\n\n\n" + fields[2] + "\n\n\nLEVEL : " + fields[3];
 				break;
 			case "Red":
 				this.tankRed.gameObject.SetActive(true);
 				tankRedText.gameObject.SetActive(true);
-				tankRedText.text = splited[1] + "\n\n\n" + splited[2] + "\n\n\nLEVEL : " + splited[3];
+				tankRedText.text = fields[1] + "\n\n\n" + fields[2] + "\n\n\nLEVEL : " + fields[3];
 				break;
 			default:
 				break;

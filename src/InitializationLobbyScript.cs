@@ -66,8 +66,8 @@ public class InitializationLobbyScript : Photon.MonoBehaviour
     private void Start()
     {
         //FUNDAL
-        string s = Mathf.Min(Screen.width, Screen.height) > 750 ? string.Empty : "750";
-        if (string.IsNullOrEmpty(s))
+        string spriteResolution = Mathf.Min(Screen.width, Screen.height) > 750 ? string.Empty : "750";
+        if (string.IsNullOrEmpty(spriteResolution))
         {
             background.transform.localScale = Vector3.one;
         }
@@ -76,14 +76,14 @@ public class InitializationLobbyScript : Photon.MonoBehaviour
             background.transform.localScale = new Vector3(1.534f, 1.534f, 1f);
         }
 
-        background.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Backgrounds/BackgroundMainMenu" + s);
+        background.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Backgrounds/BackgroundMainMenu" + spriteResolution);
 
         // Any manager left from an earlier session is destroyed at once, so the new instance below
         // is the only one when it takes view ID 10.
         if (GameManagerScript.instance != null)
             DestroyImmediate(GameManagerScript.instance.gameObject);
 
-        gameManager = Instantiate(gameManagerPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        gameManager = Instantiate(gameManagerPrefab, Vector3.zero, Quaternion.identity);
         // A fixed view ID gives every client the same ID for its own copy of the manager, so RPCs
         // sent to that view reach the matching object.
         gameManager.GetPhotonView().viewID = 10;
@@ -243,13 +243,12 @@ public class InitializationLobbyScript : Photon.MonoBehaviour
     /// </summary>
     void SendNameLevelAndTank()
     {
-        int tr = UserData.SELECTED_TANK;
-        TankModel t = (TankModel)tr;
-        string tank = t.ToString().Split('_')[0].ToUpper();
+        TankModel tankModel = (TankModel)UserData.SELECTED_TANK;
+        string tank = tankModel.ToString().Split('_')[0].ToUpper();
 
-        string dataToSend = PhotonNetwork.playerName + ';' + PlayerPrefs.GetString("Username").ToUpper() + ';' + tank + ';' + UserData.ins.GetLevel() + ';' + UserData.ins.GetElo();
+        string dataToSend = PhotonNetwork.playerName + ';' + UserData.USERNAME.ToUpper() + ';' + tank + ';' + UserData.ins.GetLevel() + ';' + UserData.ins.GetElo();
 
-        if (String.IsNullOrEmpty(PlayerPrefs.GetString("Username").ToUpper()))
+        if (String.IsNullOrEmpty(UserData.USERNAME.ToUpper()))
         {
             PhotonNetwork.LeaveRoom();
             Application.Quit();
@@ -518,15 +517,15 @@ public class InitializationLobbyScript : Photon.MonoBehaviour
             // enters. Its entry animation counts as finished once progress reaches 1.
             float size = tankGreenPathFollow.getProgress();
             tankGreen.transform.localScale = new Vector3(size, size, size);
-            greenEndAnimation = size >= 1f ? true : false;
+            greenEndAnimation = size >= 1f;
 
             size = tankBluePathFollow.getProgress();
             tankBlue.transform.localScale = new Vector3(size, size, size);
-            blueEndAnimation = size >= 1f ? true : false;
+            blueEndAnimation = size >= 1f;
 
             size = tankRedPathFollow.getProgress();
             tankRed.transform.localScale = new Vector3(size, size, size);
-            redEndAnimation = size >= 1f ? true : false;
+            redEndAnimation = size >= 1f;
 
             // Each frame the room is read again: departed players release their colours, and newly
             // named players receive a colour entry and start their entry animation from the

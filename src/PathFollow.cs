@@ -129,7 +129,7 @@ public class PathFollow : MonoBehaviour
     {
         // Each reversal applies the go-back mirror again. Because scale flips toggle, two
         // reversals restore the original scale.
-        goingForward = goingForward ? false : true;
+        goingForward = !goingForward;
         CorrectTransformForReverseDirection();
     }
 
