@@ -53,36 +53,34 @@ public class GameManagerScript : ManagerScript
 
     void Update()
     {
+        if (!isRoundEnded)
         {
-            if (!isRoundEnded)
+            if (!loadingScreenIsFound)
             {
-                if (!loadingScreenIsFound)
-                {
-                    loadingScreen = GameObject.Find("LoadingScreen");
-                    if (loadingScreen != null)
-                        loadingScreenIsFound = true;
-                }
+                loadingScreen = GameObject.Find("LoadingScreen");
+                if (loadingScreen != null)
+                    loadingScreenIsFound = true;
+            }
+
+            if (!isRoundStarted)
+            {
+                StartRound();
 
                 if (!isRoundStarted)
                 {
-                    StartRound();
-
-                    if (!isRoundStarted)
-                    {
-                        if (connectedPlayers <= 1)//daca a parasit initieri playeri si m-am ramas numai si eu
-                        {
-                            isRoundEnded = true;
-                            QuitGame();
-                        }
-                    }
-                }
-                else
-                {
-                    if (activePlayers <= 1)
+                    if (connectedPlayers <= 1)//daca a parasit initieri playeri si m-am ramas numai si eu
                     {
                         isRoundEnded = true;
-                        StartCoroutine(WaitAndReloadLevel(2f));
+                        QuitGame();
                     }
+                }
+            }
+            else
+            {
+                if (activePlayers <= 1)
+                {
+                    isRoundEnded = true;
+                    StartCoroutine(WaitAndReloadLevel(2f));
                 }
             }
         }
@@ -231,9 +229,7 @@ public class GameManagerScript : ManagerScript
     #region Send methods
     public void SendLabyrinthNumber(int selectedLabyrinth)
     {
-        {
-            photonView.RPC("sendLabyrinthNumberRPC", PhotonTargets.AllBuffered, selectedLabyrinth);
-        }
+        photonView.RPC("sendLabyrinthNumberRPC", PhotonTargets.AllBuffered, selectedLabyrinth);
     }
 
     public void SendPlayerLoadSceneSuccesfully(int playerId)
@@ -360,9 +356,7 @@ public class GameManagerScript : ManagerScript
 
     public void DestroyObjectByName(string objectName)
     {
-        {
-            photonView.RPC("DestroyObj", PhotonTargets.All, objectName);
-        }
+        photonView.RPC("DestroyObj", PhotonTargets.All, objectName);
     }
 
     [PunRPC]
@@ -375,13 +369,13 @@ public class GameManagerScript : ManagerScript
             if (view != null)
             {
                 int viewID = view.viewID;
-                GameObject.Destroy(obj);
+                Destroy(obj);
 
                 StartCoroutine(WaitAndUnallocateViewID(1f, viewID));//pentru ca radar scriptul sa se inchida
             }
             else
             {
-                GameObject.Destroy(obj);
+                Destroy(obj);
             }
             MyDebug.Log("Destroyed " + obj.name);
         }

@@ -99,10 +99,10 @@ public class InitializationScript : MonoBehaviour
 	{
 		
 		int labyrinthToLoad = GameManagerScript.instance == null ? Random.Range (0, labyrinthsCount) : GameManagerScript.instance.selectedLabyrinth;
-		GameObject labyrinth = Resources.Load<GameObject> ("Labyrinths/L" + labyrinthToLoad);
+		GameObject labyrinthPrefab = Resources.Load<GameObject> ("Labyrinths/L" + labyrinthToLoad);
 		Vector3 scaleFix = new Vector3 (scale == 0.985f ? 1.73f : 1.73f * scale * 0.95f, 0f, -0.1f);		//Scale Fix && Camera Fix
-		GameObject _labyrinth = Instantiate (labyrinth, scaleFix, Quaternion.Euler (0f, 0f, 0f)) as GameObject;
-		this.labyrinth = _labyrinth.transform;
+		GameObject labyrinthObject = Instantiate (labyrinthPrefab, scaleFix, Quaternion.Euler (0f, 0f, 0f));
+		this.labyrinth = labyrinthObject.transform;
 		this.labyrinth.localScale = new Vector3 (scale, scale, 1);
 		SceneManager.LoadScene ("Z-BakeSceneL" + labyrinthToLoad, LoadSceneMode.Additive);
 		if (GameManagerScript.instance != null) {
@@ -115,19 +115,19 @@ public class InitializationScript : MonoBehaviour
 
 	private void SpawnPlayerOnNetwork ()
 	{
-		int viewId_ = PhotonNetwork.AllocateViewID ();
-		int playerID_ = PhotonNetwork.player.ID;
-		TankColors tankColor = GameManagerScript.instance.colorsById [playerID_];
+		int viewId = PhotonNetwork.AllocateViewID ();
+		int playerId = PhotonNetwork.player.ID;
+		TankColors tankColor = GameManagerScript.instance.colorsById [playerId];
 		byte selectedTank = UserData.SELECTED_TANK;
 		switch (tankColor) {
 		case TankColors.Green:
-			photonView.RPC ("SpawnOnNetwork", PhotonTargets.AllBuffered, (Vector2)pos1.localPosition, pos1.eulerAngles.z, viewId_, playerID_, UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Life), UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Armor), selectedTank);	
+			photonView.RPC ("SpawnOnNetwork", PhotonTargets.AllBuffered, (Vector2)pos1.localPosition, pos1.eulerAngles.z, viewId, playerId, UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Life), UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Armor), selectedTank);	
 			break;
 		case TankColors.Blue:
-			photonView.RPC ("SpawnOnNetwork", PhotonTargets.AllBuffered, (Vector2)pos2.localPosition, pos2.eulerAngles.z, viewId_, playerID_, UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Life), UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Armor), selectedTank);			
+			photonView.RPC ("SpawnOnNetwork", PhotonTargets.AllBuffered, (Vector2)pos2.localPosition, pos2.eulerAngles.z, viewId, playerId, UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Life), UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Armor), selectedTank);			
 			break;
 		case TankColors.Red:
-			photonView.RPC ("SpawnOnNetwork", PhotonTargets.AllBuffered, (Vector2)pos3.localPosition, pos3.eulerAngles.z, viewId_, playerID_, UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Life), UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Armor), selectedTank);
+			photonView.RPC ("SpawnOnNetwork", PhotonTargets.AllBuffered, (Vector2)pos3.localPosition, pos3.eulerAngles.z, viewId, playerId, UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Life), UserData.ins.GetValueForTankInfo (selectedTank, UpGun.Armor), selectedTank);
 			break;
 		}
 		ManagerScript.ins.myPlayer = tankColor;
@@ -183,7 +183,7 @@ public class InitializationScript : MonoBehaviour
 			tank = Resources.Load<GameObject> ("Tanks/Tank0" + colorName);
 			break;
 		}
-		GameObject _tankPlayer = Instantiate (tank, localPos, Quaternion.Euler (0, 0, rot)) as GameObject;
+		GameObject _tankPlayer = Instantiate (tank, localPos, Quaternion.Euler (0, 0, rot));
 		_tankPlayer.name = goName;
 		_tankPlayer.transform.SetParent (labyrinth);
 		_tankPlayer.transform.localPosition = localPos;
@@ -198,7 +198,7 @@ public class InitializationScript : MonoBehaviour
 		} else {
 			tankPlayer = _tankPlayer;
 			//spawn my tank show
-			var _myTankShow = (GameObject)Instantiate (myTankShow);
+			var _myTankShow = Instantiate (myTankShow);
 			_myTankShow.transform.parent = tankPlayer.transform;
 			_myTankShow.transform.SetAsLastSibling ();
 			_myTankShow.transform.localPosition = new Vector3 (0, 0.1f, 0);

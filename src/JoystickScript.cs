@@ -42,8 +42,8 @@ public class JoystickScript : MonoBehaviour
         {
             if (Input.GetTouch(0).position.x < Camera.main.WorldToScreenPoint(new Vector2(1f, 0)).x)
             {
-                Touch TouchJoystick = Input.GetTouch(0);
-                Vector2 joystickPosition = Camera.main.ScreenToWorldPoint(new Vector2(TouchJoystick.position.x, TouchJoystick.position.y));
+                Touch touchJoystick = Input.GetTouch(0);
+                Vector2 joystickPosition = Camera.main.ScreenToWorldPoint(touchJoystick.position);
                 isTouching = true;
 
                 joystickRadiusCurrent = Vector2.Distance(centerPoint, joystickPosition);

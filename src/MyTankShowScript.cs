@@ -28,9 +28,9 @@ public class MyTankShowScript : MonoBehaviour
 
             _spRen.color = nextColor;
 
-            Color _aux = nextColor;
+            Color swap = nextColor;
             nextColor = originalColor;
-            originalColor = _aux;
+            originalColor = swap;
         }
 
         Destroy(gameObject);

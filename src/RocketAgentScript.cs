@@ -49,8 +49,8 @@ public class RocketAgentScript : MonoBehaviour
     {
         // The clone copies this object, so it must be called on an agent whose target is set; the
         // clone is then aligned to the shared agent's parent and pose.
-        GameObject newAgentOb = (GameObject)Instantiate(gameObject, transform.position, transform.rotation);
-        GameObject targetOb = (GameObject)Instantiate(target.gameObject, target.transform.position, target.transform.rotation);
+        GameObject newAgentOb = Instantiate(gameObject, transform.position, transform.rotation);
+        GameObject targetOb = Instantiate(target.gameObject, target.transform.position, target.transform.rotation);
 
         newAgentOb.transform.SetParent( mainAgent.transform.parent);
         newAgentOb.transform.localPosition = mainAgent.transform.localPosition;
@@ -60,12 +60,12 @@ public class RocketAgentScript : MonoBehaviour
         targetOb.transform.localPosition = mainAgent.target.transform.localPosition;
         targetOb.transform.localRotation = mainAgent.target.transform.localRotation;
 
-        RocketAgentScript rScript = newAgentOb.GetComponent<RocketAgentScript>();
-        rScript.target = targetOb.transform;
+        RocketAgentScript agentScript = newAgentOb.GetComponent<RocketAgentScript>();
+        agentScript.target = targetOb.transform;
         // The clone starts idle with its path cleared; the caller turns on canFollow.
-        rScript.canFollow = false;
-        rScript.thisNavMeshAgent.ResetPath();
-        return rScript;
+        agentScript.canFollow = false;
+        agentScript.thisNavMeshAgent.ResetPath();
+        return agentScript;
     }
 
     public void DestroyAgent()

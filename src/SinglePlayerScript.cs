@@ -55,14 +55,14 @@ public class SinglePlayerScript : ManagerScript
     {
         Transform _labyrinth = InitializationScript.ins.labyrinth;
         Transform _localPosGreen = _labyrinth.FindChild("Position1");
-        Transform _localPosBLue = _labyrinth.FindChild("Position2");
+        Transform _localPosBlue = _labyrinth.FindChild("Position2");
         Transform _localPosRed = _labyrinth.FindChild("Position3");
 
         // All three tanks use the player's selected model and its life and armour values.
         byte tankModel = UserData.SELECTED_TANK;
 
         SpawnTank(_localPosGreen.localPosition, _localPosGreen.eulerAngles.z, TankColors.Green, UserData.ins.GetValueForTankInfo(tankModel, UpGun.Life), UserData.ins.GetValueForTankInfo(tankModel, UpGun.Armor), tankModel);
-        SpawnTank(_localPosBLue.localPosition, _localPosBLue.eulerAngles.z, TankColors.Blue, UserData.ins.GetValueForTankInfo(tankModel, UpGun.Life), UserData.ins.GetValueForTankInfo(tankModel, UpGun.Armor), tankModel);
+        SpawnTank(_localPosBlue.localPosition, _localPosBlue.eulerAngles.z, TankColors.Blue, UserData.ins.GetValueForTankInfo(tankModel, UpGun.Life), UserData.ins.GetValueForTankInfo(tankModel, UpGun.Armor), tankModel);
         SpawnTank(_localPosRed.localPosition, _localPosRed.eulerAngles.z, TankColors.Red, UserData.ins.GetValueForTankInfo(tankModel, UpGun.Life), UserData.ins.GetValueForTankInfo(tankModel, UpGun.Armor), tankModel);
     }
 
@@ -70,14 +70,14 @@ public class SinglePlayerScript : ManagerScript
     {
         var enumTankModel = (TankModel)_tankModel;
         string colorName = "Green";
-        string ObjectName = string.Empty;
+        string objectName = string.Empty;
         GameObject tankOb = null;
 
         switch (tankColor)
         {
-            case TankColors.Green:  colorName = "Green"; ObjectName = "TankPlayerGreen(Clone)"; break;
-            case TankColors.Blue:   colorName = "Blue"; ObjectName = "TankPlayerBlue(Clone)"; break;
-            case TankColors.Red:    colorName = "Red"; ObjectName = "TankPlayerRed(Clone)"; break;
+            case TankColors.Green:  colorName = "Green"; objectName = "TankPlayerGreen(Clone)"; break;
+            case TankColors.Blue:   colorName = "Blue"; objectName = "TankPlayerBlue(Clone)"; break;
+            case TankColors.Red:    colorName = "Red"; objectName = "TankPlayerRed(Clone)"; break;
             default: break;
         }
 
@@ -92,12 +92,12 @@ public class SinglePlayerScript : ManagerScript
             default: tankOb = Resources.Load<GameObject>("Tanks/Tank0" + colorName); break;
         }
 
-        GameObject tank = (GameObject)Instantiate(tankOb, localPos, Quaternion.Euler(0, 0, rot));
+        GameObject tank = Instantiate(tankOb, localPos, Quaternion.Euler(0, 0, rot));
         // The PhotonView is removed because offline tanks are not synchronised over the network.
         Destroy(tank.GetComponent<PhotonView>());
         // Names follow the instantiated clone pattern, keeping one naming scheme for tanks in both
         // modes.
-        tank.name = ObjectName;
+        tank.name = objectName;
         tank.transform.SetParent(InitializationScript.ins.labyrinth);
 
         // Set again after reparenting so the spawn point is kept in labyrinth space.
@@ -163,8 +163,8 @@ public class SinglePlayerScript : ManagerScript
     {
         yield return new WaitForSeconds(duration);
 
-        // Green is checked first, so if every tank is dead Green... no score is given; if only one
-        // is alive it gets the round.
+        // Green is checked first; if every tank is dead no score is given, and if only one is
+        // alive it gets the round.
         if (isGreenDead == false) 
         { 
             greenScore++;

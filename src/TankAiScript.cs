@@ -165,9 +165,9 @@ public class TankAiScript : MonoBehaviour
         myAgent = RocketAgentScript.mainAgent.GetNewAgent();
         myAgent.thisNavMeshAgent.speed = 2.1f + ((0.1f) * UserData.ins.GetLevelForTankInfo(UserData.SELECTED_TANK, UpGun.Speed));
         myAgent.thisNavMeshAgent.angularSpeed = 1200;
-        Vector3 oldPos1 = myAgent.transform.localPosition;
+        Vector3 agentLocalPos = myAgent.transform.localPosition;
         Vector3 myLocalPos = transform.localPosition;
-        myAgent.transform.localPosition = new Vector3(myLocalPos.x, myLocalPos.y, oldPos1.z);
+        myAgent.transform.localPosition = new Vector3(myLocalPos.x, myLocalPos.y, agentLocalPos.z);
         Quaternion rot2d = transform.rotation;
         Quaternion rot3d = new Quaternion(0, -rot2d.z, 0, rot2d.w);
         // The agent lives in 3D with rotation about Y, while the tank is 2D with rotation about Z;
@@ -312,11 +312,11 @@ public class TankAiScript : MonoBehaviour
     {
         if (previousColliders != null)
         {
-            foreach (GameObject colider in previousColliders)
+            foreach (GameObject previousCollider in previousColliders)
             {
-                if (colider.tag == "Wall")
+                if (previousCollider.tag == "Wall")
                 {
-                    colider.layer = wallLayer;
+                    previousCollider.layer = wallLayer;
                 }
             }
         }
@@ -469,17 +469,17 @@ public class TankAiScript : MonoBehaviour
                     // Every collider at the bounce point goes to the temp layer, which layerMask
                     // excludes, so the next cast leaves that wall instead of hitting it again at
                     // its start.
-                    Collider2D[] colidersHit = Physics2D.OverlapPointAll(ray.point);
+                    Collider2D[] collidersHit = Physics2D.OverlapPointAll(ray.point);
 
-                    foreach (Collider2D collider in colidersHit)
+                    foreach (Collider2D collider in collidersHit)
                     {
                         collider.gameObject.layer = tempLayer;
                     }
 
                     ResetPreviousCollider(previousColliders);
-                    previousColliders = new GameObject[colidersHit.Length];
+                    previousColliders = new GameObject[collidersHit.Length];
                     int index = 0;
-                    foreach (Collider2D collider in colidersHit)
+                    foreach (Collider2D collider in collidersHit)
                     {
                         previousColliders[index++] = collider.gameObject;
                     }
@@ -536,9 +536,9 @@ public class TankAiScript : MonoBehaviour
                     timeBetweenShots = 2.0f;
 
                     byte shouldExplode; //0 = false, 1=true;
-                    bool isCollidedWithSomething2 = GunsScript.ins.CheckIfGunStartPositionIsValid(shotPosition, 0.015f);
+                    bool isCollidedWithSomething = GunsScript.ins.CheckIfGunStartPositionIsValid(shotPosition, 0.015f);
                     Vector2 loc = InitializationScript.ins.labyrinth.InverseTransformPoint(shotPosition.position);
-                    if (isCollidedWithSomething2)
+                    if (isCollidedWithSomething)
                     {
                         shouldExplode = 1;
                         loc -= (Vector2)(shotPosition.up * 0.165f * InitializationScript.ins.scale);
@@ -564,7 +564,6 @@ public class TankAiScript : MonoBehaviour
                     ShootLaser(v, thisTransform.up.normalized, UserData.ins.GetValueForTankAndWeaponByte(UserData.SELECTED_TANK, UpGun.LaserLength), thisTankPlayerScript.color);
                     thisTankPlayerScript.gunType = GunsTypes.Ball;
                     Destroy(thisTankPlayerScript.laserTarget);
-                    thisTankPlayerScript.gunType = GunsTypes.Ball;
                     break;
                 }
             case GunsTypes.Missile:
@@ -593,7 +592,7 @@ public class TankAiScript : MonoBehaviour
 
     private void ShootBall(Vector2 localPos, float angle)
     {
-        GameObject ball = Instantiate(GunsScript.ins.gunBall, localPos, Quaternion.Euler(0, 0, 0)) as GameObject;
+        GameObject ball = Instantiate(GunsScript.ins.gunBall, localPos, Quaternion.Euler(0, 0, 0));
         // The PhotonView is removed so this local projectile is not synced over the network.
         Destroy(ball.GetComponent<PhotonView>());
         switch (thisTankPlayerScript.color)
@@ -630,7 +629,7 @@ public class TankAiScript : MonoBehaviour
 
     private void ShootBomb(Vector2 localPos, float angle, float radius, TankColors tankColor, byte shouldExplode)
     {
-        GameObject bomb = Instantiate(GunsScript.ins.gunBomb, localPos, Quaternion.Euler(0, 0, 0)) as GameObject;
+        GameObject bomb = Instantiate(GunsScript.ins.gunBomb, localPos, Quaternion.Euler(0, 0, 0));
         Destroy(bomb.GetComponent<PhotonView>());
         bomb.name += tankColor.ToString();
         bomb.transform.SetParent(InitializationScript.ins.labyrinth);
@@ -674,7 +673,7 @@ public class TankAiScript : MonoBehaviour
 
     private void ShootMissile(Vector2 localPos, float angle, TankColors tankColor)
     {
-        GameObject missile = Instantiate(GunsScript.ins.gunMissile, localPos, Quaternion.Euler(0, 0, angle)) as GameObject;
+        GameObject missile = Instantiate(GunsScript.ins.gunMissile, localPos, Quaternion.Euler(0, 0, angle));
         Destroy(missile.GetComponent<PhotonView>());
         switch (tankColor)
         {
@@ -707,6 +706,6 @@ public class TankAiScript : MonoBehaviour
         float mPositionX = 2 * Mathf.Sin(-angle * Mathf.Deg2Rad),
             mPositionY = 2 * Mathf.Cos(angle * Mathf.Deg2Rad);
         float scale = InitializationScript.ins.scale;
-        missile.GetComponent<Rigidbody2D>().AddForce(new Vector2(mPositionX * UserData.ins.ballShotForce * scale * 1.0f, mPositionY * UserData.ins.ballShotForce * scale * 1.0f), ForceMode2D.Force);
+        missile.GetComponent<Rigidbody2D>().AddForce(new Vector2(mPositionX * UserData.ins.ballShotForce * scale, mPositionY * UserData.ins.ballShotForce * scale), ForceMode2D.Force);
     }
 }

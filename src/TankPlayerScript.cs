@@ -28,13 +28,13 @@ public class TankPlayerScript : Photon.MonoBehaviour
 	public bool isDead;
 	public bool AI_Controller;
 
-	private float wallCollissionSpeedMultiplier=1;
+	private float wallCollisionSpeedMultiplier=1;
 
 	private int currentLife;
 	private bool iAmDead;
 	private byte currentShieldLife;
 	private bool singlePlayerMode;
-	private bool haveCollissionWithWall;
+	private bool haveCollisionWithWall;
 
 	private float speed;
 	private Material thisMaterial;
@@ -90,7 +90,7 @@ public class TankPlayerScript : Photon.MonoBehaviour
 	public int DecreaseLifeWith(byte x){
 		// The returned value is life plus shield before this hit is applied, not the damage
 		// actually dealt.
-		int trashedDamage=currentLife+currentShieldLife;
+		int lifeAndShieldBeforeHit=currentLife+currentShieldLife;
 		if(!ManagerScript.ins.isSinglePlayerMode){
 			// AllBuffered replays the hit to players who join later, so every copy of the tank
 			// ends up with the same life.
@@ -98,7 +98,7 @@ public class TankPlayerScript : Photon.MonoBehaviour
 		}else{
 			DecreaseLifeWithRPC(x);
 		}
-		return trashedDamage;
+		return lifeAndShieldBeforeHit;
 	}
 	[PunRPC]
 	private void DecreaseLifeWithRPC(byte damage){
@@ -129,7 +129,7 @@ public class TankPlayerScript : Photon.MonoBehaviour
 		}else{
 			// Only the part of the hit that the shield could not absorb reaches life; shield 10
 			// against damage 30 leaves 20.
-			int lastDamage = (int) (damage - currentShieldLife);
+			int lastDamage = damage - currentShieldLife;
 			currentShieldLife = 0;
 
 			if(shieldInstance != null){
@@ -147,7 +147,7 @@ public class TankPlayerScript : Photon.MonoBehaviour
 				ExplodeTank();
 			} else {
 				// Life is kept as a percentage of the starting tankLife; 30 left of 120 gives 25.
-				lifePercent=100*((float)currentLife/(float)tankLife);
+				lifePercent=100*((float)currentLife/tankLife);
 			}
 		}
 	}
@@ -165,7 +165,7 @@ public class TankPlayerScript : Photon.MonoBehaviour
 		// A new crate replaces the remaining shield life instead of adding to it.
 		currentShieldLife=life;
 		if(shieldInstance == null){
-			shieldInstance= (GameObject) Instantiate(shieldPrefab);
+			shieldInstance= Instantiate(shieldPrefab);
 			shieldInstance.transform.SetParent(thisTransform);
 			shieldInstance.transform.localPosition= new Vector3(0,.15f,0);
 			shieldInstance.transform.localScale=new Vector3(.88f,.88f,.88f);
@@ -207,12 +207,12 @@ public class TankPlayerScript : Photon.MonoBehaviour
 
 	private void OnCollisionEnter2D(Collision2D col){
 		if(col.gameObject.tag =="Wall"){
-			haveCollissionWithWall=true;
+			haveCollisionWithWall=true;
 		}
 	}
 	private void OnCollisionExit2D(Collision2D col){
 		if(col.gameObject.tag =="Wall"){
-			haveCollissionWithWall=false;
+			haveCollisionWithWall=false;
 		}
 	}
 
@@ -248,15 +248,15 @@ public class TankPlayerScript : Photon.MonoBehaviour
 					}
 					// The laser aim marker is parented at the barrel tip and told the owning AI,
 					// colour and range.
-					laserTarget = (GameObject) Instantiate(laserTargetPrefab);
+					laserTarget = Instantiate(laserTargetPrefab);
 					laserTarget.transform.SetParent(thisTransform);
 					laserTarget.transform.localPosition=varfTeava.transform.localPosition;
 					laserTarget.transform.localScale=Vector3.one;
-					LaserTargetScript tScript= laserTarget.GetComponent<LaserTargetScript>();
-					tScript._AI=aiScript;
-					tScript.color=color;
-					tScript.varfTeava=varfTeava.transform;
-					tScript.targetLength= UserData.ins.GetValueForTankAndWeaponByte(UserData.SELECTED_TANK, UpGun.LaserLength);
+					LaserTargetScript laserTargetScript= laserTarget.GetComponent<LaserTargetScript>();
+					laserTargetScript._AI=aiScript;
+					laserTargetScript.color=color;
+					laserTargetScript.varfTeava=varfTeava.transform;
+					laserTargetScript.targetLength= UserData.ins.GetValueForTankAndWeaponByte(UserData.SELECTED_TANK, UpGun.LaserLength);
 				}
 				else if(other.gameObject.tag.Equals("CrateBomb"))
 				{
@@ -307,10 +307,10 @@ public class TankPlayerScript : Photon.MonoBehaviour
 		thisCollider.enabled=false;
 
 		thisAnimator.SetBool("explode",true);
-		SpriteRenderer tsr= GetComponent<SpriteRenderer>();
+		SpriteRenderer spriteRenderer= GetComponent<SpriteRenderer>();
 		// One step lower in sorting order, so the exploding wreck is drawn beneath the other
 		// tanks.
-		tsr.sortingOrder=tsr.sortingOrder-1;
+		spriteRenderer.sortingOrder=spriteRenderer.sortingOrder-1;
 		if(ManagerScript.ins.isSinglePlayerMode || gameObject.GetPhotonView().isMine){
 			Destroy(laserTarget);
 			iAmDead=true;
@@ -390,22 +390,22 @@ public class TankPlayerScript : Photon.MonoBehaviour
 		if(isMine || singlePlayerMode)
 		{
 			float tankRotation= thisTransform.rotation.eulerAngles.z;
-			float av1 = Mathf.Abs(joystick.joystickAngle - tankRotation);
+			float angleDifference = Mathf.Abs(joystick.joystickAngle - tankRotation);
 			// The shortest angle between stick and hull, folded into 0–180; 350 against 10 gives
 			// 20.
-			float diffAngleJoystickTank = Mathf.Min(av1, 360-av1);
+			float diffAngleJoystickTank = Mathf.Min(angleDifference, 360-angleDifference);
 
-			if(haveCollissionWithWall){
+			if(haveCollisionWithWall){
 				// Touching a wall cuts speed by 2% a frame, down to 25%; leaving the wall restores
 				// full speed almost at once.
-				wallCollissionSpeedMultiplier-=.02f;
-				if(wallCollissionSpeedMultiplier<.25f){
-				wallCollissionSpeedMultiplier=.25f;
+				wallCollisionSpeedMultiplier-=.02f;
+				if(wallCollisionSpeedMultiplier<.25f){
+				wallCollisionSpeedMultiplier=.25f;
 			}
 			}else{
-				wallCollissionSpeedMultiplier+=.9f;
-				if(wallCollissionSpeedMultiplier > 1){
-				wallCollissionSpeedMultiplier=1;
+				wallCollisionSpeedMultiplier+=.9f;
+				if(wallCollisionSpeedMultiplier > 1){
+				wallCollisionSpeedMultiplier=1;
 			}
 			}
 			
@@ -428,7 +428,7 @@ public class TankPlayerScript : Photon.MonoBehaviour
 				float y = thisTransform.localPosition.y + 1f * Mathf.Cos(tankRotation * Mathf.Deg2Rad);
 
 				Vector3 v=new Vector3(x,y);
-				thisTransform.localPosition = Vector3.Lerp(thisTransform.localPosition,v, Time.deltaTime * speed * speedModifier * wallCollissionSpeedMultiplier * joystick.joystickRadiusPercent);
+				thisTransform.localPosition = Vector3.Lerp(thisTransform.localPosition,v, Time.deltaTime * speed * speedModifier * wallCollisionSpeedMultiplier * joystick.joystickRadiusPercent);
 			}
 
 
@@ -444,7 +444,7 @@ public class TankPlayerScript : Photon.MonoBehaviour
 					float y = thisTransform.localPosition.y + 1f * Mathf.Cos(thisTransform.localRotation.eulerAngles.z * Mathf.Deg2Rad);
 
 					Vector3 v=new Vector3(x,y);
-					thisTransform.localPosition = Vector3.Lerp(thisTransform.localPosition,v, Time.deltaTime * speed*wallCollissionSpeedMultiplier);
+					thisTransform.localPosition = Vector3.Lerp(thisTransform.localPosition,v, Time.deltaTime * speed*wallCollisionSpeedMultiplier);
 				}
 				else if(Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.DownArrow))
 				{
@@ -456,7 +456,7 @@ public class TankPlayerScript : Photon.MonoBehaviour
 
 					Vector3 v=new Vector3(x,y);
 					// Reverse runs at half the forward speed.
-					thisTransform.localPosition = Vector3.Lerp(thisTransform.localPosition,v, Time.deltaTime * speed/2*wallCollissionSpeedMultiplier);
+					thisTransform.localPosition = Vector3.Lerp(thisTransform.localPosition,v, Time.deltaTime * speed/2*wallCollisionSpeedMultiplier);
 				}
 
 				
@@ -473,12 +473,12 @@ public class TankPlayerScript : Photon.MonoBehaviour
 
 			// The reload bar is shown only while reloading, and its width follows refill progress
 			// from 0 to 1.
-			float n = GunsScript.ins.refillTimePercent;
-			if(n<1){
+			float refillPercent = GunsScript.ins.refillTimePercent;
+			if(refillPercent<1){
 				if(!refillAmountSprite.parent.gameObject.activeSelf){
 					refillAmountSprite.parent.gameObject.SetActive(true);
 				}
-				refillAmountSprite.localScale= new Vector3(n,1,1);
+				refillAmountSprite.localScale= new Vector3(refillPercent,1,1);
 			}else{
 				refillAmountSprite.parent.gameObject.SetActive(false);
 			}

@@ -47,18 +47,18 @@ public class TankTargetScript : MonoBehaviour {
 	/// out.
 	/// </summary>
 	private void ChangeDirection(){
-		Vector3 tv=arrow_left_start;
+		Vector3 swap=arrow_left_start;
 		arrow_left_start=arrow_left_end;
-		arrow_left_end= tv;
-		tv=arrow_down_start;
+		arrow_left_end= swap;
+		swap=arrow_down_start;
 		arrow_down_start=arrow_down_end;
-		arrow_down_end=tv;
-		tv=arrow_right_start;
+		arrow_down_end=swap;
+		swap=arrow_right_start;
 		arrow_right_start=arrow_right_end;
-		arrow_right_end=tv;
-		tv=arrow_up_start;
+		arrow_right_end=swap;
+		swap=arrow_up_start;
 		arrow_up_start=arrow_up_end;
-		arrow_up_end=tv;
+		arrow_up_end=swap;
 	}
 
 	// Update is called once per frame
