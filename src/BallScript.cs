@@ -62,13 +62,13 @@ public class BallScript : Photon.MonoBehaviour
         {
           // Worked case with damage 20: a returned value of 15 counts a kill and adds 15 to
           // damageTaken, while a returned value of 30 counts no kill and adds the full 20.
-          int tempLifeRemoved = hit.collider.gameObject.GetComponent<TankPlayerScript>().DecreaseLifeWith(damage);
+          int oldLife = hit.collider.gameObject.GetComponent<TankPlayerScript>().DecreaseLifeWith(damage);
 
           if (_AI == null && hit.collider.gameObject.tag == "TankEnemy")
           {
-            if (damage >= tempLifeRemoved) { ManagerScript.ins.kills++; }
-            if (damage >= tempLifeRemoved)
-            { ManagerScript.ins.damageTaken += tempLifeRemoved; }
+            if (damage >= oldLife) { ManagerScript.ins.kills++; }
+            if (damage >= oldLife)
+            { ManagerScript.ins.damageTaken += oldLife; }
             else { ManagerScript.ins.damageTaken += damage; }
           }
           else if (_AI != null)
@@ -121,14 +121,14 @@ public class BallScript : Photon.MonoBehaviour
       if (col.gameObject.tag == "TankPlayer" || col.gameObject.tag == "TankEnemy")
       {
 
-        int tempLifeRemoved = col.gameObject.GetComponent<TankPlayerScript>().DecreaseLifeWith(damage);
+        int oldLife = col.gameObject.GetComponent<TankPlayerScript>().DecreaseLifeWith(damage);
 
         // As in Start, this path updates the player's totals only for TankEnemy hits.
         if (col.gameObject.tag == "TankEnemy" && _AI == null)
         {
-          if (damage >= tempLifeRemoved) { ManagerScript.ins.kills++; }
-          if (damage >= tempLifeRemoved)
-          { ManagerScript.ins.damageTaken += tempLifeRemoved; }
+          if (damage >= oldLife) { ManagerScript.ins.kills++; }
+          if (damage >= oldLife)
+          { ManagerScript.ins.damageTaken += oldLife; }
           else { ManagerScript.ins.damageTaken += damage; }
         }
 

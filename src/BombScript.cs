@@ -131,12 +131,12 @@ public class BombScript : Photon.MonoBehaviour
     if (ManagerScript.ins.isSinglePlayerMode || photonView.isMine)
     {
       //count hit number
-      Vector3 tousPlayerPos = thisTransform.position + thisTransform.TransformDirection(new Vector3(0.58f, 1.0f, 0.0f)) * 0.38f * thisTransform.parent.localScale.x;
+      Vector3 blastCenter = thisTransform.position + thisTransform.TransformDirection(new Vector3(0.58f, 1.0f, 0.0f)) * 0.38f * thisTransform.parent.localScale.x;
       // The blast is centred on a point offset from the bomb in its own rotated frame, and both
       // that offset and the radius scale with the parent's x scale; the bomb therefore needs a
       // parent transform. In the loop, Gun balls and missiles in range are destroyed and other
       // bombs are chain-detonated through ExplodeNow.
-      Collider2D[] colliders = Physics2D.OverlapCircleAll(tousPlayerPos, radius * transform.parent.localScale.x);
+      Collider2D[] colliders = Physics2D.OverlapCircleAll(blastCenter, radius * transform.parent.localScale.x);
       int destroyedTanksCount = 0;
       bool hitABotThatContainsAtLeastTheBombDamage = false;
       foreach (Collider2D hit in colliders)
@@ -146,25 +146,25 @@ public class BombScript : Photon.MonoBehaviour
           // With damage 30 and a returned value of 25 on a TankEnemy, bombs and kills each go up
           // by one and damageTaken grows by 25; a returned value of 40 adds only 30 and counts no
           // kill.
-          int tempLifeRemoved = hit.gameObject.GetComponent<TankPlayerScript>().DecreaseLifeWith(damage);
+          int oldLife = hit.gameObject.GetComponent<TankPlayerScript>().DecreaseLifeWith(damage);
 
           if (_AI == null)
           {
             if (hit.gameObject.tag == "TankEnemy")
             {
-              if (damage >= tempLifeRemoved)
+              if (damage >= oldLife)
               {
                 ManagerScript.ins.bombs++;
                 ManagerScript.ins.kills++;
                 destroyedTanksCount++;
               }
-              if (damage >= tempLifeRemoved)
-              { ManagerScript.ins.damageTaken += tempLifeRemoved; }
+              if (damage >= oldLife)
+              { ManagerScript.ins.damageTaken += oldLife; }
               else { ManagerScript.ins.damageTaken += damage; }
             }
             else
             {
-              if (damage >= tempLifeRemoved)
+              if (damage >= oldLife)
               {
                 // Records that the player's bomb also caught a TankPlayer-tagged tank under the
                 // same threshold, which is needed for achievement 6 below.

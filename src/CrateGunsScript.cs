@@ -6,16 +6,14 @@ public class CrateGunsScript : MonoBehaviour
 	
     private void EnbaleBoxCollider()
     {
-        {
-            this.GetComponent<BoxCollider2D>().enabled = true;
-            this.GetComponent<SpriteRenderer>().sortingOrder = 0;
-            
+        this.GetComponent<BoxCollider2D>().enabled = true;
+        this.GetComponent<SpriteRenderer>().sortingOrder = 0;
+        
 
-            if (SoundsScript.instance.audioOn)
-            {
-                _audio.clip = GunsScript.ins.droppingCrateSound;
-                _audio.Play();
-            }
+        if (SoundsScript.instance.audioOn)
+        {
+            _audio.clip = GunsScript.ins.droppingCrateSound;
+            _audio.Play();
         }
     }
     private void OnDestroy()

@@ -33,10 +33,10 @@ public class GunsCreatorScript : Photon.MonoBehaviour
 
         foreach (var crate in spawnedPositions)
         {
-            float distanceTmp = Vector2.Distance(crate.transform.position, myPos);
-            if (distanceTmp < minDistance)
+            float distance = Vector2.Distance(crate.transform.position, myPos);
+            if (distance < minDistance)
             {
-                minDistance = distanceTmp;
+                minDistance = distance;
                 closestTransform = crate.transform;
             }
         }
@@ -143,17 +143,17 @@ public class GunsCreatorScript : Photon.MonoBehaviour
             return;
         }
         Vector3 randomVector = gunsSpawnPositions[randomPosition]; // instantiate
-        GameObject dropItPrefab = Instantiate(droppingCrates[randomGun], Vector3.zero, Quaternion.identity) as GameObject;
-        dropItPrefab.transform.SetParent(labyrinth.transform);
-        dropItPrefab.transform.localPosition = randomVector;
-        dropItPrefab.transform.localScale = Vector3.one;
-        dropItPrefab.name += nameTail.ToString();
+        GameObject droppedCrate = Instantiate(droppingCrates[randomGun], Vector3.zero, Quaternion.identity);
+        droppedCrate.transform.SetParent(labyrinth.transform);
+        droppedCrate.transform.localPosition = randomVector;
+        droppedCrate.transform.localScale = Vector3.one;
+        droppedCrate.name += nameTail.ToString();
         nameTail++;
-        Destroy(dropItPrefab.GetComponent<PhotonView>()); 
+        Destroy(droppedCrate.GetComponent<PhotonView>()); 
 
         if (ManagerScript.ins.isSinglePlayerMode)
         {
-            spawnedPositions.Add(dropItPrefab.GetComponent<CrateGunsScript>());
+            spawnedPositions.Add(droppedCrate.GetComponent<CrateGunsScript>());
         }
 
         //distroy the random vector in array

@@ -27,7 +27,7 @@ public class GunsScript : Photon.MonoBehaviour
 	private Transform playerShotPosition;
 	private GunsTypes playerCurrentGunType;
 	float lastShotTime;
-	private float _03xx = 0;
+	private float shotAreaMinScreenX = 0;
 	private Camera mainCamera;
 
 
@@ -40,7 +40,7 @@ public class GunsScript : Photon.MonoBehaviour
 	{
 		lastShotTime = Time.time - timeBetweenShots;
 		mainCamera = Camera.main;
-		_03xx = mainCamera.WorldToScreenPoint (new Vector2 (0.3f, 0)).x;
+		shotAreaMinScreenX = mainCamera.WorldToScreenPoint (new Vector2 (0.3f, 0)).x;
 	}
 
 	public void SetCanShotToTrue ()
@@ -52,13 +52,13 @@ public class GunsScript : Photon.MonoBehaviour
 			playerShotPosition = tankPlayer.transform.FindChild ("GunStartPosition");
 			switch (tankPlayerScript.color) {
 			case TankColors.Green:
-				tankColor = (byte)0;
+				tankColor = 0;
 				break;
 			case TankColors.Blue:
-				tankColor = (byte)1;
+				tankColor = 1;
 				break;
 			default:
-				tankColor = (byte)2;
+				tankColor = 2;
 				break;
 			}
 		}
@@ -77,8 +77,8 @@ public class GunsScript : Photon.MonoBehaviour
 	{
 		if (canShot) {
 			if ( //IF
-				(Input.touchCount == 1 && Input.GetTouch (0).phase == TouchPhase.Began && Input.GetTouch (0).position.x > _03xx && !RectTransformUtility.RectangleContainsScreenPoint (pauseButton, Input.GetTouch (0).position, mainCamera)) ||
-				(Input.touchCount == 2 && Input.GetTouch (1).position.x > _03xx && !RectTransformUtility.RectangleContainsScreenPoint (pauseButton, Input.GetTouch (1).position, mainCamera)) ||
+				(Input.touchCount == 1 && Input.GetTouch (0).phase == TouchPhase.Began && Input.GetTouch (0).position.x > shotAreaMinScreenX && !RectTransformUtility.RectangleContainsScreenPoint (pauseButton, Input.GetTouch (0).position, mainCamera)) ||
+				(Input.touchCount == 2 && Input.GetTouch (1).position.x > shotAreaMinScreenX && !RectTransformUtility.RectangleContainsScreenPoint (pauseButton, Input.GetTouch (1).position, mainCamera)) ||
 				Input.GetKey (KeyCode.X) || shotInEditor
 			) {
 				if (tankPlayer != null && myBombScript == null && (Time.time - lastShotTime > timeBetweenShots || (playerShotAndHitAPlayer && Time.time - lastShotTime > 0.5f))) {
@@ -130,19 +130,19 @@ public class GunsScript : Photon.MonoBehaviour
 						timeBetweenShots = 1;		//<<<<<--------------- TIME
 						bool itHits = CheckIfGunStartPositionIsValid ();
 						byte shouldExplode;
-						Vector2 b_pos = InitializationScript.ins.labyrinth.InverseTransformPoint (playerShotPosition.position);
+						Vector2 bomb_pos = InitializationScript.ins.labyrinth.InverseTransformPoint (playerShotPosition.position);
 						if (itHits) {
-							shouldExplode = (byte)1;
-							b_pos = b_pos - (Vector2)playerShotPosition.up * 0.165f * InitializationScript.ins.scale;
+							shouldExplode = 1;
+							bomb_pos = bomb_pos - (Vector2)playerShotPosition.up * 0.165f * InitializationScript.ins.scale;
 						} else {
-							shouldExplode = (byte)0;
-							b_pos = b_pos + (Vector2)playerShotPosition.up * 0.165f * InitializationScript.ins.scale;
+							shouldExplode = 0;
+							bomb_pos = bomb_pos + (Vector2)playerShotPosition.up * 0.165f * InitializationScript.ins.scale;
 						}
 
 						if (!ManagerScript.ins.isSinglePlayerMode) {
-							photonView.RPC ("ShootBomb", PhotonTargets.AllBuffered, b_pos, tankPlayer.transform.rotation.eulerAngles.z, UserData.ins.GetValueForTankAndWeaponFloat(UserData.SELECTED_TANK, UpGun.BombRadius), viewID, tankColor, shouldExplode);
+							photonView.RPC ("ShootBomb", PhotonTargets.AllBuffered, bomb_pos, tankPlayer.transform.rotation.eulerAngles.z, UserData.ins.GetValueForTankAndWeaponFloat(UserData.SELECTED_TANK, UpGun.BombRadius), viewID, tankColor, shouldExplode);
 						} else {
-							ShootBomb (b_pos, tankPlayer.transform.rotation.eulerAngles.z, UserData.ins.GetValueForTankAndWeaponFloat (UserData.SELECTED_TANK, UpGun.BombRadius), viewID, tankColor, shouldExplode);
+							ShootBomb (bomb_pos, tankPlayer.transform.rotation.eulerAngles.z, UserData.ins.GetValueForTankAndWeaponFloat (UserData.SELECTED_TANK, UpGun.BombRadius), viewID, tankColor, shouldExplode);
 						}
 						tankPlayer.GetComponent<TankPlayerScript> ().gunType = GunsTypes.Ball;
 						break;
@@ -215,7 +215,7 @@ public class GunsScript : Photon.MonoBehaviour
 	//Ball
 	void ShootBall (Vector2 localPos, float angle, int id, byte tankColor)
 	{
-		GameObject newBall = Instantiate (gunBall, localPos, Quaternion.Euler (0f, 0f, 0f)) as GameObject;		//SPAWN		<<<<<<<-----------
+		GameObject newBall = Instantiate (gunBall, localPos, Quaternion.Euler (0f, 0f, 0f));		//SPAWN		<<<<<<<-----------
 		if (ManagerScript.ins.isSinglePlayerMode) {
 			Destroy (newBall.GetComponent<PhotonView> ());
 		} else {
@@ -237,8 +237,8 @@ public class GunsScript : Photon.MonoBehaviour
 		newBall.transform.localScale = Vector3.one;
 		if (ManagerScript.ins.isSinglePlayerMode || newBall.GetPhotonView ().isMine) {
 			newBall.GetComponent<BallScript> ().damage = UserData.ins.GetValueForTankInfo (UserData.SELECTED_TANK, UpGun.Power);
-			float x = (2) * Mathf.Sin (-angle * Mathf.Deg2Rad);
-			float y = (2) * Mathf.Cos (angle * Mathf.Deg2Rad);
+			float x = 2 * Mathf.Sin (-angle * Mathf.Deg2Rad);
+			float y = 2 * Mathf.Cos (angle * Mathf.Deg2Rad);
 			float tmpScale = InitializationScript.ins.scale;
 			newBall.GetComponent<Rigidbody2D> ().AddForce (new Vector2 (x * UserData.ins.ballShotForce * tmpScale, y * UserData.ins.ballShotForce * tmpScale), ForceMode2D.Force);
 		}
@@ -281,7 +281,7 @@ public class GunsScript : Photon.MonoBehaviour
 	void ShootBomb (Vector2 localPos, float angle, float radius, int id, byte tankColor, byte shouldExplode)
 	{
 
-		GameObject newBomb = Instantiate (gunBomb, localPos, Quaternion.Euler (0f, 0f, 0f)) as GameObject;		//SPAWN		<<<<<<<--------------
+		GameObject newBomb = Instantiate (gunBomb, localPos, Quaternion.Euler (0f, 0f, 0f));		//SPAWN		<<<<<<<--------------
 		if (ManagerScript.ins.isSinglePlayerMode) {
 			Destroy (newBomb.GetComponent<PhotonView> ());
 		} else {
@@ -305,9 +305,9 @@ public class GunsScript : Photon.MonoBehaviour
 		if (ManagerScript.ins.isSinglePlayerMode || newBomb.GetPhotonView ().isMine) {
 			myBombScript = newBomb.GetComponent<BombScript> ();
 			myBombScript.SetDamage (UserData.ins.GetValueForTankAndWeaponByte (UserData.SELECTED_TANK, UpGun.BombDamage));
-			if (shouldExplode == (byte)0) {
-				float x = (2) * Mathf.Sin (-angle * Mathf.Deg2Rad);
-				float y = (2) * Mathf.Cos (angle * Mathf.Deg2Rad);
+			if (shouldExplode == 0) {
+				float x = 2 * Mathf.Sin (-angle * Mathf.Deg2Rad);
+				float y = 2 * Mathf.Cos (angle * Mathf.Deg2Rad);
 				float tmpScale = InitializationScript.ins.scale;
 				newBomb.GetComponent<Rigidbody2D> ().AddForce (new Vector2 (x * UserData.ins.bombShotForce * tmpScale, y * UserData.ins.bombShotForce * tmpScale), ForceMode2D.Force);
 			} else {
@@ -323,7 +323,7 @@ public class GunsScript : Photon.MonoBehaviour
 	//Missile
 	void ShootMissile (Vector2 localPos, float angle, int id, byte tankColor)
 	{
-		GameObject newMissile = Instantiate (gunMissile, localPos, Quaternion.Euler (0f, 0f, angle)) as GameObject;		//SPAWN		<<<<<<<-----------
+		GameObject newMissile = Instantiate (gunMissile, localPos, Quaternion.Euler (0f, 0f, angle));		//SPAWN		<<<<<<<-----------
 		if (ManagerScript.ins.isSinglePlayerMode) {
 			Destroy (newMissile.GetComponent<PhotonView> ());
 		} else {
@@ -349,10 +349,10 @@ public class GunsScript : Photon.MonoBehaviour
 		if (ManagerScript.ins.isSinglePlayerMode || newMissile.GetPhotonView ().isMine) {
 			newMissile.GetComponent<MissileScript> ().SetDamage (UserData.ins.GetValueForTankAndWeaponByte (UserData.SELECTED_TANK, UpGun.RocketDamage));
 			newMissile.GetComponent<MissileScript> ().SetSpeed (UserData.ins.GetValueForTankAndWeaponFloat (UserData.SELECTED_TANK, UpGun.RocketSpeed));
-			float x = (2) * Mathf.Sin (-angle * Mathf.Deg2Rad);
-			float y = (2) * Mathf.Cos (angle * Mathf.Deg2Rad);
+			float x = 2 * Mathf.Sin (-angle * Mathf.Deg2Rad);
+			float y = 2 * Mathf.Cos (angle * Mathf.Deg2Rad);
 			float tmpScale = InitializationScript.ins.scale;
-			newMissile.GetComponent<Rigidbody2D> ().AddForce (new Vector2 (x * UserData.ins.ballShotForce * tmpScale * 1, y * UserData.ins.ballShotForce * tmpScale * 1), ForceMode2D.Force);
+			newMissile.GetComponent<Rigidbody2D> ().AddForce (new Vector2 (x * UserData.ins.ballShotForce * tmpScale, y * UserData.ins.ballShotForce * tmpScale), ForceMode2D.Force);
 		}
 	}
 

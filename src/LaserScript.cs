@@ -214,7 +214,7 @@ public class LaserScript : Photon.MonoBehaviour {
                         // Damage and statistics run once: always in single player, and online only
                         // on the owner of this laser's PhotonView.
                         if (ManagerScript.ins.isSinglePlayerMode || photonView.isMine) {
-                            int oldLife = rayHit.collider.gameObject.GetComponent<TankPlayerScript>().DecreaseLifeWith((byte)damage);
+                            int oldLife = rayHit.collider.gameObject.GetComponent<TankPlayerScript>().DecreaseLifeWith(damage);
                             if (rayHit.collider.tag == "TankEnemy" && _AI == null) {
                                 ManagerScript.ins.lasers++;
 
@@ -295,7 +295,7 @@ public class LaserScript : Photon.MonoBehaviour {
             // drawn, so Update removes the laser object.
             allLinesHaveBeenDrawn = true;
             if (photonView.isMine) {
-                int oldLife = _tankToBeManuallyDestroyed.GetComponent<TankPlayerScript>().DecreaseLifeWith((byte)damage);
+                int oldLife = _tankToBeManuallyDestroyed.GetComponent<TankPlayerScript>().DecreaseLifeWith(damage);
                 if (_tankToBeManuallyDestroyed.tag == "TankEnemy" && _AI == null) {
                     ManagerScript.ins.lasers++;
 

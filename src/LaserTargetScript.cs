@@ -28,10 +28,10 @@ public class LaserTargetScript : MonoBehaviour {
     private GameObject[] previousColliders;
     private float rayHitDistance;
     /// <summary>
-    /// gap is the ball spacing in world units; targetLength_Copy is the per-frame working copy of
+    /// gap is the ball spacing in world units; remainingLength is the per-frame working copy of
     /// the length budget.
     /// </summary>
-    private float targetLength_Copy, gap;
+    private float remainingLength, gap;
     private bool targetNotStartFromACollider = true;
 
 	void Start () {
@@ -63,21 +63,21 @@ public class LaserTargetScript : MonoBehaviour {
 
         for (int i = 0; i < ballsCount; i++) {
             switch (color) {
-                case TankColors.Green: go = Instantiate(greenBall) as GameObject; break;
-                case TankColors.Blue: go = Instantiate(blueBall) as GameObject; break;
-                default: go = Instantiate(redBall) as GameObject; break;
+                case TankColors.Green: go = Instantiate(greenBall); break;
+                case TankColors.Blue: go = Instantiate(blueBall); break;
+                default: go = Instantiate(redBall); break;
             }
             go.transform.SetParent(transform);
             go.transform.localPosition = Vector3.zero;
 
             // Scale and alpha fall along the chain: ball 0 has exponent 0 and full size, and the
             // last ball's exponent approaches 1, so it nears 0.43478262 of full size and opacity.
-            float scaney = Mathf.Pow(0.43478262f, 1 - ((float)(ballsCount - i) / ballsCount));
-            go.transform.localScale = new Vector3(scaney, scaney, scaney);
+            float ballScale = Mathf.Pow(0.43478262f, 1 - ((float)(ballsCount - i) / ballsCount));
+            go.transform.localScale = new Vector3(ballScale, ballScale, ballScale);
 
             sr = go.GetComponent<SpriteRenderer>();
             col = sr.color;
-            sr.color = new Color(col.r, col.g, col.b, scaney);
+            sr.color = new Color(col.r, col.g, col.b, ballScale);
             balls[i] = go;
         }
     }
@@ -122,19 +122,19 @@ public class LaserTargetScript : MonoBehaviour {
     /// Temp-layer parking; the loop ends on budget exhaustion, a zero-length hit, or a tank.
     /// </summary>
     void DrawLaser() {
-        targetLength_Copy = targetLength;
+        remainingLength = targetLength;
 
-        while (targetLength_Copy > 0 && targetNotStartFromACollider) {
+        while (remainingLength > 0 && targetNotStartFromACollider) {
             rayHit = Physics2D.Raycast(start, direction, Mathf.Infinity, layerMask); 
 
             Vector2 startPointInLabyrinth = labyrinthTransform.InverseTransformPoint(start);
             Vector2 hitPointInLabyrinth = labyrinthTransform.InverseTransformPoint(rayHit.point);
             rayHitDistance = Vector2.Distance(startPointInLabyrinth, hitPointInLabyrinth);
-            targetLength_Copy -= rayHitDistance;
+            remainingLength -= rayHitDistance;
 
             if (rayHitDistance == 0) {
                 ResetBallsPositionToZeroFromIndex(0);
-                targetLength_Copy = -1;
+                remainingLength = -1;
 
                 if (previousColliders != null) {
                     foreach (GameObject item in previousColliders) {
@@ -154,24 +154,24 @@ public class LaserTargetScript : MonoBehaviour {
 
                 // Balls are placed up to the tank and the rest are parked.
                 if (rayHit.collider.tag == "TankPlayer" || rayHit.collider.tag == "TankEnemy") {
-                    SetBallsPosition(start, direction, Mathf.Min(rayHitDistance, targetLength_Copy + rayHitDistance));
+                    SetBallsPosition(start, direction, Mathf.Min(rayHitDistance, remainingLength + rayHitDistance));
                     ResetBallsPositionToZeroFromIndex(ballIndex);
 
                     // The AI fires only when the preview reaches a tank other than itself with
                     // more than 10% of the length left; with targetLength 6, more than 0.6 must
                     // remain.
-                    if (_AI != null && rayHit.collider.gameObject != _AI.gameObject && targetLength_Copy > 0 && 
-                        targetLength_Copy > targetLength * 0.1f) {
+                    if (_AI != null && rayHit.collider.gameObject != _AI.gameObject && remainingLength > 0 && 
+                        remainingLength > targetLength * 0.1f) {
                         _AI.Shot();
                     }
 
-                    targetLength_Copy = -1;
+                    remainingLength = -1;
                     break;
                 } else {
                     Collider2D[] colliders = Physics2D.OverlapPointAll(rayHit.point);
 
                     // Walls are parked on Temp only if another segment will follow.
-                    if (targetLength_Copy > 0) {
+                    if (remainingLength > 0) {
                         foreach (Collider2D item in colliders) {
                             if (item.tag == "Wall") item.gameObject.layer = tempLayer;
                         }
@@ -187,14 +187,14 @@ public class LaserTargetScript : MonoBehaviour {
 
             // Budget left: fill the whole segment, then continue from the hit point along the
             // reflected direction.
-            if (targetLength_Copy > 0) {
+            if (remainingLength > 0) {
                 SetBallsPosition(start, direction, rayHitDistance);
                 start = rayHit.point;
                 direction = CalculateReflection(direction, rayHit.normal).normalized;
             } else {
                 // Budget spent: fill only the remaining part; 2 left before a hit 3 away gives -1,
                 // so balls cover 2.
-                SetBallsPosition(start, direction, targetLength_Copy + rayHitDistance);
+                SetBallsPosition(start, direction, remainingLength + rayHitDistance);
                 ResetBallsPositionToZeroFromIndex(ballIndex);
             }
         }

@@ -72,8 +72,8 @@ public class MissileScript : MonoBehaviour {
             possibleTargets = GameObject.FindGameObjectsWithTag("TankEnemy");
         } else {
             int p = 0;
-            GameObject[] tanks_Copy = GameObject.FindGameObjectsWithTag("TankEnemy");
-            foreach (GameObject item in tanks_Copy) {
+            GameObject[] enemyTanks = GameObject.FindGameObjectsWithTag("TankEnemy");
+            foreach (GameObject item in enemyTanks) {
                 if (item != _AI.gameObject && !item.GetComponent<TankPlayerScript>().isDead) {
                     possibleTargets[p++] = item;
                 }
@@ -105,9 +105,9 @@ public class MissileScript : MonoBehaviour {
         myAgent = RocketAgentScript.mainAgent.GetAgent();
         myAgent.thisNavMeshAgent.speed = speed;
 
-        Vector3 oldPos1 = myAgent.transform.localPosition;
+        Vector3 agentLocalPos = myAgent.transform.localPosition;
         Vector3 myLocalPos = transform.localPosition;
-        myAgent.transform.localPosition = new Vector3(myLocalPos.x, myLocalPos.y, oldPos1.z);
+        myAgent.transform.localPosition = new Vector3(myLocalPos.x, myLocalPos.y, agentLocalPos.z);
 
         Quaternion rot2d = transform.rotation;
         // A 2D rotation about z becomes the agent's rotation about y with the sign flipped.
@@ -207,15 +207,15 @@ public class MissileScript : MonoBehaviour {
     void SetTarget() {
         target = null;
         targetScript = null;
-        float minimDistance = float.MaxValue;
+        float minDistance = float.MaxValue;
 
         foreach (GameObject obj in possibleTargets) {
             if (obj != null && !obj.GetComponent<TankPlayerScript>().isDead) {
                 float distance = Vector2.Distance(transform.position, obj.transform.position);
-                if (distance < minimDistance) {
+                if (distance < minDistance) {
                     target = obj.transform;
                     targetScript = target.GetComponent<TankPlayerScript>();
-                    minimDistance = distance;
+                    minDistance = distance;
                 }
             }
         }

@@ -134,14 +134,14 @@ public class WeaponsScript : MonoBehaviour
             byte currentShieldLife = UserData.ins.CurrentLevelForGun(currentTank, UpGun.ShieldLife);
 
             //max weapon levels for tank
-            byte maxLaserLength = UserData.ins.MaxLevelForGun(currentTank, (UpGun.LaserLength));
-            byte maxLaserDamage = UserData.ins.MaxLevelForGun(currentTank, (UpGun.LaserDamage));
-            byte maxBombRadius = UserData.ins.MaxLevelForGun(currentTank, (UpGun.BombRadius));
-            byte maxBombDamage = UserData.ins.MaxLevelForGun(currentTank, (UpGun.BombDamage));
-            byte maxRocketSpeed = UserData.ins.MaxLevelForGun(currentTank, (UpGun.RocketSpeed));
-            byte maxRocketDamage = UserData.ins.MaxLevelForGun(currentTank, (UpGun.RocketDamage));
-            byte maxShieldDuration = UserData.ins.MaxLevelForGun(currentTank, (UpGun.ShieldDuration));
-            byte maxShieldLife = UserData.ins.MaxLevelForGun(currentTank, (UpGun.ShieldLife));
+            byte maxLaserLength = UserData.ins.MaxLevelForGun(currentTank, UpGun.LaserLength);
+            byte maxLaserDamage = UserData.ins.MaxLevelForGun(currentTank, UpGun.LaserDamage);
+            byte maxBombRadius = UserData.ins.MaxLevelForGun(currentTank, UpGun.BombRadius);
+            byte maxBombDamage = UserData.ins.MaxLevelForGun(currentTank, UpGun.BombDamage);
+            byte maxRocketSpeed = UserData.ins.MaxLevelForGun(currentTank, UpGun.RocketSpeed);
+            byte maxRocketDamage = UserData.ins.MaxLevelForGun(currentTank, UpGun.RocketDamage);
+            byte maxShieldDuration = UserData.ins.MaxLevelForGun(currentTank, UpGun.ShieldDuration);
+            byte maxShieldLife = UserData.ins.MaxLevelForGun(currentTank, UpGun.ShieldLife);
 
             //update level show..
             laserLengthLevel.text = "LEVEL : " + (currentLaserLength + 1) + " / " + (maxLaserLength + 1);
@@ -264,91 +264,90 @@ public class WeaponsScript : MonoBehaviour
         if (!UserData.ins.IsTankBought(currentTank))
             return;
 
-        //Laser cost..;
         UpGun type = (UpGun)i;
-        byte currentLaserLevel = UserData.ins.CurrentLevelForGun(currentTank, type);
+        byte currentLevel = UserData.ins.CurrentLevelForGun(currentTank, type);
         // A level above 8 ends the call, so the new level written below is at most 9 and fits in
         // the single character that char.Parse needs.
-        if (currentLaserLevel > 8)
+        if (currentLevel > 8)
             return;
-        byte maxLaserLevel = UserData.ins.MaxLevelForGun(currentTank, type);
+        byte maxLevel = UserData.ins.MaxLevelForGun(currentTank, type);
         // The cost at the current level is the price of moving to the next one, which matches the
         // price label.
-        int laserLengthLevelCost = UserData.ins.CostForGunAtLevel(currentLaserLevel, type);
+        int levelCost = UserData.ins.CostForGunAtLevel(currentLevel, type);
 
         // When the stat is already at its max, neither branch runs and the call ends silently.
-        if (currentLaserLevel < maxLaserLevel && laserLengthLevelCost <= UserData.ins.GetCoins())
+        if (currentLevel < maxLevel && levelCost <= UserData.ins.GetCoins())
         {
             //get current levels..
-            char[] newInfoForCurrentLabels;
+            char[] newLevels;
             // Each stat keeps one string for all tanks, with one digit character per tank indexed
             // by tank number; this picks the string for the chosen stat. The default only covers
             // values outside the eight weapon stats.
             switch (type)
             {
                 case UpGun.LaserLength:
-                    newInfoForCurrentLabels = UserData.ins.laserLengthLevels.ToCharArray();
+                    newLevels = UserData.ins.laserLengthLevels.ToCharArray();
                     break;
                 case UpGun.LaserDamage:
-                    newInfoForCurrentLabels = UserData.ins.laserDamageLevels.ToCharArray();
+                    newLevels = UserData.ins.laserDamageLevels.ToCharArray();
                     break;
                 case UpGun.BombRadius:
-                    newInfoForCurrentLabels = UserData.ins.bombRadiusLevels.ToCharArray();
+                    newLevels = UserData.ins.bombRadiusLevels.ToCharArray();
                     break;
                 case UpGun.BombDamage:
-                    newInfoForCurrentLabels = UserData.ins.bombDamageLevels.ToCharArray();
+                    newLevels = UserData.ins.bombDamageLevels.ToCharArray();
                     break;
                 case UpGun.RocketSpeed:
-                    newInfoForCurrentLabels = UserData.ins.missileSpeedLevels.ToCharArray();
+                    newLevels = UserData.ins.missileSpeedLevels.ToCharArray();
                     break;
                 case UpGun.RocketDamage:
-                    newInfoForCurrentLabels = UserData.ins.missileDamageLevels.ToCharArray();
+                    newLevels = UserData.ins.missileDamageLevels.ToCharArray();
                     break;
                 case UpGun.ShieldLife:
-                    newInfoForCurrentLabels = UserData.ins.shieldLifeLevels.ToCharArray();
+                    newLevels = UserData.ins.shieldLifeLevels.ToCharArray();
                     break;
                 case UpGun.ShieldDuration:
-                    newInfoForCurrentLabels = UserData.ins.shieldDurationLevels.ToCharArray();
+                    newLevels = UserData.ins.shieldDurationLevels.ToCharArray();
                     break;
                 default:
-                    newInfoForCurrentLabels = "00".ToCharArray();
+                    newLevels = "00".ToCharArray();
                     break;
             }
 
             //alegem unde sa facem upgrade..
-            newInfoForCurrentLabels[currentTank] = char.Parse("" + (currentLaserLevel + 1));
+            newLevels[currentTank] = char.Parse("" + (currentLevel + 1));
             //update db..
-            string str = "";
+            string levelsString = "";
             // The array, with this tank's character already raised to the new level, is joined
             // back into a string. For example, "0310" with tank 2 at level 1 becomes "0320".
-            foreach (char c in newInfoForCurrentLabels)
-                str += c;
+            foreach (char c in newLevels)
+                levelsString += c;
 
 
 
 
             // The new string and the coin total after the price are sent first. Any reply other
             // than "SUCCES" sets UserData.I_USE_MONEY, and the local update below runs either way.
-            if (DatabaseConnectionScript.ins.UpdateGunsAndCoins(str, UserData.ins.GetCoins() - laserLengthLevelCost, type) != "SUCCES")
+            if (DatabaseConnectionScript.ins.UpdateGunsAndCoins(levelsString, UserData.ins.GetCoins() - levelCost, type) != DBCon.succes)
             {
                 UserData.I_USE_MONEY = true;
             }
             //local update.. 
-            UserData.ins.AdditiveCoins(-laserLengthLevelCost);
+            UserData.ins.AdditiveCoins(-levelCost);
             // AdditiveCoins was given the negative price just above, so this label shows the total
             // after the purchase.
             coinsText.text = "" + UserData.ins.GetCoins();
             // Stores the new string back into the matching UserData field and redraws only that
-            // row. The label shows currentLaserLevel + 2, which is the new level counted from 1.
-            // The next price is read at currentLaserLevel + 1 while that is still below max.
+            // row. The label shows currentLevel + 2, which is the new level counted from 1.
+            // The next price is read at currentLevel + 1 while that is still below max.
             // Example: current 3 with max 4 becomes "LEVEL : 5 / 5" and "MAX LEVEL".
             switch (type)
             {
                 case UpGun.LaserLength:
-                    UserData.ins.laserLengthLevels = str;
-                    laserLengthLevel.text = "LEVEL : " + (currentLaserLevel + 2) + " / " + (maxLaserLevel + 1);
-                    if (currentLaserLevel + 1 < maxLaserLevel)
-                        laserLengthCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLaserLevel + 1), type);
+                    UserData.ins.laserLengthLevels = levelsString;
+                    laserLengthLevel.text = "LEVEL : " + (currentLevel + 2) + " / " + (maxLevel + 1);
+                    if (currentLevel + 1 < maxLevel)
+                        laserLengthCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLevel + 1), type);
                     else
                     {
                         laserLengthCost.text = "MAX LEVEL";
@@ -356,10 +355,10 @@ public class WeaponsScript : MonoBehaviour
                     }
                     break;
                 case UpGun.LaserDamage:
-                    UserData.ins.laserDamageLevels = str;
-                    laserDamageLevel.text = "LEVEL : " + (currentLaserLevel + 2) + " / " + (maxLaserLevel + 1);
-                    if (currentLaserLevel + 1 < maxLaserLevel)
-                        laserDamageCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLaserLevel + 1), type);
+                    UserData.ins.laserDamageLevels = levelsString;
+                    laserDamageLevel.text = "LEVEL : " + (currentLevel + 2) + " / " + (maxLevel + 1);
+                    if (currentLevel + 1 < maxLevel)
+                        laserDamageCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLevel + 1), type);
                     else
                     {
                         laserDamageCost.text = "MAX LEVEL";
@@ -367,10 +366,10 @@ public class WeaponsScript : MonoBehaviour
                     }
                     break;
                 case UpGun.BombRadius:
-                    UserData.ins.bombRadiusLevels = str;
-                    bombRadiusLevel.text = "LEVEL : " + (currentLaserLevel + 2) + " / " + (maxLaserLevel + 1);
-                    if (currentLaserLevel + 1 < maxLaserLevel)
-                        bombRadiusCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLaserLevel + 1), type);
+                    UserData.ins.bombRadiusLevels = levelsString;
+                    bombRadiusLevel.text = "LEVEL : " + (currentLevel + 2) + " / " + (maxLevel + 1);
+                    if (currentLevel + 1 < maxLevel)
+                        bombRadiusCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLevel + 1), type);
                     else
                     {
                         bombRadiusCost.text = "MAX LEVEL";
@@ -378,10 +377,10 @@ public class WeaponsScript : MonoBehaviour
                     }
                     break;
                 case UpGun.BombDamage:
-                    UserData.ins.bombDamageLevels = str;
-                    bombDamageLevel.text = "LEVEL : " + (currentLaserLevel + 2) + " / " + (maxLaserLevel + 1);
-                    if (currentLaserLevel + 1 < maxLaserLevel)
-                        bombDamageCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLaserLevel + 1), type);
+                    UserData.ins.bombDamageLevels = levelsString;
+                    bombDamageLevel.text = "LEVEL : " + (currentLevel + 2) + " / " + (maxLevel + 1);
+                    if (currentLevel + 1 < maxLevel)
+                        bombDamageCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLevel + 1), type);
                     else
                     {
                         bombDamageCost.text = "MAX LEVEL";
@@ -389,10 +388,10 @@ public class WeaponsScript : MonoBehaviour
                     }
                     break;
                 case UpGun.RocketSpeed:
-                    UserData.ins.missileSpeedLevels = str;
-                    rocketSpeedLevel.text = "LEVEL : " + (currentLaserLevel + 2) + " / " + (maxLaserLevel + 1);
-                    if (currentLaserLevel + 1 < maxLaserLevel)
-                        rocketSpeedCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLaserLevel + 1), type);
+                    UserData.ins.missileSpeedLevels = levelsString;
+                    rocketSpeedLevel.text = "LEVEL : " + (currentLevel + 2) + " / " + (maxLevel + 1);
+                    if (currentLevel + 1 < maxLevel)
+                        rocketSpeedCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLevel + 1), type);
                     else
                     {
                         rocketSpeedCost.text = "MAX LEVEL";
@@ -400,10 +399,10 @@ public class WeaponsScript : MonoBehaviour
                     }
                     break;
                 case UpGun.RocketDamage:
-                    UserData.ins.missileDamageLevels = str;
-                    rocketDamageLevel.text = "LEVEL : " + (currentLaserLevel + 2) + " / " + (maxLaserLevel + 1);
-                    if (currentLaserLevel + 1 < maxLaserLevel)
-                        rocketDamageCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLaserLevel + 1), type);
+                    UserData.ins.missileDamageLevels = levelsString;
+                    rocketDamageLevel.text = "LEVEL : " + (currentLevel + 2) + " / " + (maxLevel + 1);
+                    if (currentLevel + 1 < maxLevel)
+                        rocketDamageCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLevel + 1), type);
                     else
                     {
                         rocketDamageCost.text = "MAX LEVEL";
@@ -411,10 +410,10 @@ public class WeaponsScript : MonoBehaviour
                     }
                     break;
                 case UpGun.ShieldLife:
-                    UserData.ins.shieldLifeLevels = str;
-                    shieldLifeLevel.text = "LEVEL : " + (currentLaserLevel + 2) + " / " + (maxLaserLevel + 1);
-                    if (currentLaserLevel + 1 < maxLaserLevel)
-                        shieldLifeCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLaserLevel + 1), type);
+                    UserData.ins.shieldLifeLevels = levelsString;
+                    shieldLifeLevel.text = "LEVEL : " + (currentLevel + 2) + " / " + (maxLevel + 1);
+                    if (currentLevel + 1 < maxLevel)
+                        shieldLifeCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLevel + 1), type);
                     else
                     {
                         shieldLifeCost.text = "MAX LEVEL";
@@ -422,10 +421,10 @@ public class WeaponsScript : MonoBehaviour
                     }
                     break;
                 case UpGun.ShieldDuration:
-                    UserData.ins.shieldDurationLevels = str;
-                    shieldDurationLevel.text = "LEVEL : " + (currentLaserLevel + 2) + " / " + (maxLaserLevel + 1);
-                    if (currentLaserLevel + 1 < maxLaserLevel)
-                        shieldDurationCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLaserLevel + 1), type);
+                    UserData.ins.shieldDurationLevels = levelsString;
+                    shieldDurationLevel.text = "LEVEL : " + (currentLevel + 2) + " / " + (maxLevel + 1);
+                    if (currentLevel + 1 < maxLevel)
+                        shieldDurationCost.text = "" + UserData.ins.CostForGunAtLevel((byte)(currentLevel + 1), type);
                     else
                     {
                         shieldDurationCost.text = "MAX LEVEL";
@@ -436,7 +435,7 @@ public class WeaponsScript : MonoBehaviour
                     break;
             }
         }
-        else if (currentLaserLevel < maxLaserLevel && laserLengthLevelCost > UserData.ins.GetCoins())
+        else if (currentLevel < maxLevel && levelCost > UserData.ins.GetCoins())
         {
             //show NotEnoughCoins..
             if (NotEnoughCoinsScript.instance == null)
@@ -449,7 +448,7 @@ public class WeaponsScript : MonoBehaviour
             // Shows the price and the shortfall; for example, a price of 500 with 320 coins shows
             // 500 and 180.
             NotEnoughCoinsScript.instance.gameObject.SetActive(true);
-            NotEnoughCoinsScript.instance.ShowTextWith(laserLengthLevelCost, laserLengthLevelCost - UserData.ins.GetCoins());
+            NotEnoughCoinsScript.instance.ShowTextWith(levelCost, levelCost - UserData.ins.GetCoins());
 
             // The flag is set on the popup before this screen disables itself.
             NotEnoughCoinsScript.instance.weaponsCanvasWasActive = true;
