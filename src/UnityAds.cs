@@ -26,7 +26,7 @@ public class UnityAds : MonoBehaviour
         
         if (string.IsNullOrEmpty(gameId))
 		{
-			MyDebug.LogError("Failed to initialize Unity Ads. Game ID is null or gameId.");
+			MyDebug.LogError("Failed to initialize Unity Ads. Game ID is null or empty.");
 			return;
 		}
 		if (!Advertisement.isSupported)
