@@ -861,11 +861,12 @@ public class InitializationFriendsScript : Photon.MonoBehaviour
             this.friendsPanel.parent.gameObject.SetActive(false);
 			this.youAreAlreadyInARoom.SetActive(true);
 		}
-		
-		// Friends are invited only into this player's own room, the one named after the stored
-		// username.
-		if (PhotonNetwork.room.name.ToUpper().Equals(UserData.USERNAME.ToUpper()))
+		else
+		{
+			// Friends are invited only into this player's own room, the one named after the
+			// stored username.
 			FriendInvitationScript.instance.InviteFriendsToJoinRoom(UserData.USERNAME, invitedFriends);
+		}
 
 		bool needReCheck = true;
 
